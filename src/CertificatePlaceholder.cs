@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no members; only the type name exists.
+/// </summary>
+internal class CertificatePlaceholder
+{
+}

@@ -1,0 +1,7 @@
+namespace LORVINEX
+{
+    /// <summary>
+    /// Returns true when the transition it guards may be taken.
+    /// </summary>
+    public delegate bool FSMTransitionDg();
+}

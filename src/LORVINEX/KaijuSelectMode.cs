@@ -1,0 +1,12 @@
+namespace LORVINEX
+{
+    /// <summary>
+    /// Lowercase member names are kept; their string forms match exactly.
+    /// </summary>
+    public enum KaijuSelectMode
+    {
+        locked,
+        fight,
+        fastUnlock,
+    }
+}

@@ -1,0 +1,14 @@
+namespace LORVINEX
+{
+    public enum PrizeType
+    {
+        /// <summary>
+        /// None is 0 and means no prize.
+        /// </summary>
+        None,
+        Physical,
+        Gems,
+        Coins,
+        Item,
+    }
+}

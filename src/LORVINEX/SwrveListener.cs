@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace LORVINEX
+{
+    /// <summary>
+    /// Declares no members of its own, so all its behaviour comes from ALTBehaviour.
+    /// </summary>
+    public class SwrveListener : ALTBehaviour
+    {
+    }
+}

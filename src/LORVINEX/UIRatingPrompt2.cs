@@ -1,0 +1,28 @@
+using UnityEngine;
+
+namespace LORVINEX
+{
+	public class UIRatingPrompt2 : UIBase 
+	{
+		public void OnRateBtn()
+		{
+			// Fallback used when the PlayerSettings asset cannot be loaded.
+			string bundleID = "com.torrobex.lorvinex";
+			DataPlayerSettings settings = Resources.Load<DataPlayerSettings>("PlayerSettings");
+			if(settings != null)
+			{
+				bundleID = settings.GetBundleIdentifier();
+			}
+			string market1 = "market://details?id=";
+			string bundle = bundleID;
+			string market2 = market1 + bundle;
+			Util.Log(market2);
+			Application.OpenURL(market2);
+			UserDataMgr.RateRated();
+			Analytics.EventDataBegin();
+			Analytics.EventSetName("complete.feedback.rate");
+			Analytics.EventDataEnd();
+			Hide();
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace LORVINEX
+{
+    /// <summary>
+    /// Takes and returns nothing.
+    /// </summary>
+    public delegate void VoidDelegate();
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace NativeDialogModes
+{
+	/// <summary>
+	/// WEBVIEW_DIALOG_MODE is 0 and the default value.
+	/// </summary>
+	public enum eModes
+	{
+		WEBVIEW_DIALOG_MODE,
+		FAST_APP_SWITCH_SHARE_DIALOG
+	}
+}

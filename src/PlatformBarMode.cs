@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Null is 0 and is the default value of an unset field.
+/// </summary>
+public enum PlatformBarMode
+{
+	Null,
+	LoggedOut,
+	LoggedIn
+}
