@@ -4,12 +4,6 @@ using System.Collections.Generic;
 
 namespace LORVINEX
 {
-	public enum Team
-	{
-		Player,
-		Enemy,
-	}
-	
 	public class Projectile : ALTBehaviour
 	{
 		private const float DIST_FROM_CAM = 10.0f;
