@@ -1,0 +1,216 @@
+// The player's input as commands (see README): frames, seconds, click, send, tap, key, ui, state, quit.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
+namespace LORVINEX.Host
+{
+	public class Commands
+	{
+		private TextWriter output;
+
+		public Commands(TextWriter output)
+		{
+			this.output = output;
+		}
+
+		/// <summary>
+		/// Runs one command line; false when the player quits.
+		/// </summary>
+		public bool Run(string line)
+		{
+			string[] words = line.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0)
+			{
+				return true;
+			}
+			switch (words[0])
+			{
+			case "frames":
+				Frames(int.Parse(words[1]));
+				break;
+			case "seconds":
+				Frames((int)Math.Round(float.Parse(words[1], CultureInfo.InvariantCulture) * 30f));
+				break;
+			case "click":
+				Click(string.Join(" ", words, 1, words.Length - 1));
+				break;
+			case "send":
+				Send(words);
+				break;
+			case "tap":
+				Tap(words);
+				break;
+			case "key":
+				Key(words);
+				break;
+			case "ui":
+				PrintUI();
+				break;
+			case "state":
+				PrintState();
+				break;
+			case "quit":
+				return false;
+			default:
+				output.WriteLine("unknown command: " + words[0]);
+				break;
+			}
+			return !EngineHost.QuitRequested;
+		}
+
+		public static void Frames(int count)
+		{
+			for (int i = 0; i < count && !EngineHost.QuitRequested; i++)
+			{
+				EngineHost.Step();
+			}
+		}
+
+		/// <summary>
+		/// The active object at a path such as "UI Root/UIMainMenu/Start".
+		/// </summary>
+		public static GameObject FindPath(string path)
+		{
+			int slash = path.IndexOf('/');
+			GameObject root = GameObject.Find(slash < 0 ? path : path.Substring(0, slash));
+			if (root == null || slash < 0)
+			{
+				return root;
+			}
+			Transform t = root.transform.Find(path.Substring(slash + 1));
+			return t != null && t.gameObject.activeInHierarchy ? t.gameObject : null;
+		}
+
+		/// <summary>
+		/// A tap on a widget, as NGUI delivers it: OnClick to every component of the object.
+		/// </summary>
+		public bool Click(string path)
+		{
+			GameObject go = FindPath(path);
+			if (go == null)
+			{
+				output.WriteLine("no active object at " + path);
+				return false;
+			}
+			UICamera.Notify(go, "OnClick", null);
+			Frames(1);
+			return true;
+		}
+
+		private void Send(string[] words)
+		{
+			// The path may hold spaces ("UI Root/..."): the method is the first word after it that
+			// names no object.
+			for (int split = words.Length - 1; split >= 2; split--)
+			{
+				GameObject go = FindPath(string.Join(" ", words, 1, split - 1));
+				if (go == null)
+				{
+					continue;
+				}
+				if (split == words.Length - 1)
+				{
+					go.SendMessage(words[split]);
+				}
+				else
+				{
+					go.SendMessage(words[split], ParseArg(words[split + 1]));
+				}
+				Frames(1);
+				return;
+			}
+			output.WriteLine("no active object for: " + string.Join(" ", words));
+		}
+
+		private static object ParseArg(string word)
+		{
+			int i;
+			if (int.TryParse(word, NumberStyles.Integer, CultureInfo.InvariantCulture, out i))
+			{
+				return i;
+			}
+			float f;
+			if (float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out f))
+			{
+				return f;
+			}
+			return word;
+		}
+
+		private void Tap(string[] words)
+		{
+			Vector2 pos = new Vector2(Screen.width / 2f, Screen.height / 2f);
+			if (words.Length >= 3)
+			{
+				pos = new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
+			}
+			EngineHost.SetTouch(true, pos);
+			Frames(1);
+			EngineHost.SetTouch(false, pos);
+			Frames(1);
+		}
+
+		private void Key(string[] words)
+		{
+			KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
+			string mode = words.Length > 2 ? words[2] : "";
+			if (mode != "up")
+			{
+				EngineHost.SetKey(key, true);
+				Frames(1);
+			}
+			if (mode != "down")
+			{
+				EngineHost.SetKey(key, false);
+				Frames(1);
+			}
+		}
+
+		/// <summary>
+		/// The active screens under "UI Root" and the text of their active labels.
+		/// </summary>
+		public void PrintUI()
+		{
+			GameObject root = GameObject.Find("UI Root");
+			if (root == null)
+			{
+				output.WriteLine("no UI Root");
+				return;
+			}
+			foreach (Transform screen in root.transform)
+			{
+				if (!screen.gameObject.activeSelf)
+				{
+					continue;
+				}
+				output.WriteLine("screen " + screen.name);
+				foreach (UILabel label in screen.GetComponentsInChildren<UILabel>(false))
+				{
+					if (!string.IsNullOrEmpty(label.text))
+					{
+						output.WriteLine("  " + label.name + ": " + label.text);
+					}
+				}
+				foreach (UIButton button in screen.GetComponentsInChildren<UIButton>(false))
+				{
+					output.WriteLine("  button " + button.name + (button.isEnabled ? "" : " (disabled)"));
+				}
+			}
+		}
+
+		public void PrintState()
+		{
+			GameStateMgr gsm = GameMgr.Instance.GetGameStateMgr();
+			output.WriteLine("state: " + gsm.GetCurrentStateName());
+			GameState state = gsm.GetCurrentState();
+			FieldInfo field = state == null ? null : state.GetType().GetField("fsm", BindingFlags.Instance | BindingFlags.NonPublic);
+			if (field != null)
+			{
+				output.WriteLine("fsm: " + ((FSM)field.GetValue(state)).GetCurrentState());
+			}
+		}
+	}
+}

@@ -1,0 +1,6 @@
+// Stand-in for NGUI's UIAtlas (only referenced as a field type).
+using UnityEngine;
+
+public class UIAtlas : MonoBehaviour
+{
+}

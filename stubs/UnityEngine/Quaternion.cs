@@ -1,0 +1,62 @@
+// Stands in for Unity's UnityEngine.Quaternion (a rotation).
+using System;
+
+namespace UnityEngine
+{
+	public struct Quaternion
+	{
+		public float x;
+		public float y;
+		public float z;
+		public float w;
+
+		public Quaternion(float x, float y, float z, float w)
+		{
+			this.x = x;
+			this.y = y;
+			this.z = z;
+			this.w = w;
+		}
+
+		public static Quaternion identity
+		{
+			get { return new Quaternion(0f, 0f, 0f, 1f); }
+		}
+
+		internal static Quaternion Multiply(Quaternion a, Quaternion b)
+		{
+			return new Quaternion(
+				a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
+				a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
+				a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
+				a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
+		}
+
+		internal static Quaternion Inverse(Quaternion q)
+		{
+			return new Quaternion(-q.x, -q.y, -q.z, q.w);
+		}
+
+		internal static Vector3 Rotate(Quaternion q, Vector3 v)
+		{
+			Quaternion r = Multiply(Multiply(q, new Quaternion(v.x, v.y, v.z, 0f)), Inverse(q));
+			return new Vector3(r.x, r.y, r.z);
+		}
+
+		// Unity's order: z, then x, then y (degrees).
+		internal static Quaternion FromEuler(Vector3 e)
+		{
+			Quaternion qx = Axis(e.x, 1f, 0f, 0f);
+			Quaternion qy = Axis(e.y, 0f, 1f, 0f);
+			Quaternion qz = Axis(e.z, 0f, 0f, 1f);
+			return Multiply(Multiply(qy, qx), qz);
+		}
+
+		private static Quaternion Axis(float degrees, float ax, float ay, float az)
+		{
+			double half = degrees * Math.PI / 360.0;
+			float s = (float)Math.Sin(half);
+			return new Quaternion(ax * s, ay * s, az * s, (float)Math.Cos(half));
+		}
+	}
+}

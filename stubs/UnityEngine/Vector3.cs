@@ -1,0 +1,49 @@
+// Stands in for Unity's UnityEngine.Vector3.
+namespace UnityEngine
+{
+	public struct Vector3
+	{
+		public float x;
+		public float y;
+		public float z;
+
+		public Vector3(float x, float y, float z)
+		{
+			this.x = x;
+			this.y = y;
+			this.z = z;
+		}
+
+		public Vector3(float x, float y)
+		{
+			this.x = x;
+			this.y = y;
+			z = 0f;
+		}
+
+		public static Vector3 zero
+		{
+			get { return new Vector3(0f, 0f, 0f); }
+		}
+
+		public static Vector3 operator +(Vector3 a, Vector3 b)
+		{
+			return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
+		}
+
+		public static Vector3 operator -(Vector3 a, Vector3 b)
+		{
+			return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
+		}
+
+		public static Vector3 operator *(Vector3 a, float d)
+		{
+			return new Vector3(a.x * d, a.y * d, a.z * d);
+		}
+
+		public override string ToString()
+		{
+			return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ", " + z.ToString("F1") + ")";
+		}
+	}
+}
