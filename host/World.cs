@@ -17,6 +17,11 @@ namespace LORVINEX.Host
 			// The screens exist before GameMgr, whose Start hands "UI Root" to UIMgr.
 			GameObject uiRoot = new GameObject("UI Root");
 			BuildBootScreens(uiRoot);
+			RunScene.BuildScreens(uiRoot);
+			RobotScene.BuildScreens(uiRoot);
+			RewardScreens.Build(uiRoot);
+			MenuScreens.Build(uiRoot);
+			PlatformScreens.Build(uiRoot);
 
 			GameObject goPlatform = new GameObject("TorrobexPlatformMgr");
 			TorrobexPlatformMgr platform = goPlatform.AddComponent<TorrobexPlatformMgr>();
@@ -25,6 +30,9 @@ namespace LORVINEX.Host
 			GameObject goGame = new GameObject("GameMgr");
 			GameMgr game = goGame.AddComponent<GameMgr>();
 			game.dataConstants = Resources.Load<DataConstants>("DataConstants");
+			RunScene.Register(game);
+			RobotScene.Register(game);
+			PlatformScreens.Connect(platform, serverUrl);
 		}
 
 		private static void BuildBootScreens(GameObject uiRoot)
