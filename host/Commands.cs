@@ -1,4 +1,4 @@
-// The player's input as commands (see README): frames, seconds, click, send, tap, key, ui, state, quit.
+// The player's input as commands (see README): frames, seconds, click, send, tap, type, key, ui, state, quit.
 using System;
 using System.Globalization;
 using System.IO;
@@ -43,6 +43,9 @@ namespace LORVINEX.Host
 			case "tap":
 				Tap(words);
 				break;
+			case "type":
+				Type(words);
+				break;
 			case "key":
 				Key(words);
 				break;
@@ -81,7 +84,27 @@ namespace LORVINEX.Host
 				return root;
 			}
 			Transform t = root.transform.Find(path.Substring(slash + 1));
+			if (t == null)
+			{
+				// Clones of one button share a name: the last part may be the text of its label.
+				int last = path.LastIndexOf('/');
+				GameObject parent = FindPath(path.Substring(0, last));
+				t = parent == null ? null : FindByLabel(parent.transform, path.Substring(last + 1));
+			}
 			return t != null && t.gameObject.activeInHierarchy ? t.gameObject : null;
+		}
+
+		private static Transform FindByLabel(Transform parent, string text)
+		{
+			foreach (Transform child in parent)
+			{
+				UILabel label = child.GetComponentInChildren<UILabel>();
+				if (label != null && label.text == text)
+				{
+					return child;
+				}
+			}
+			return null;
 		}
 
 		/// <summary>
@@ -138,6 +161,21 @@ namespace LORVINEX.Host
 				return f;
 			}
 			return word;
+		}
+
+		/// <summary>
+		/// Types TEXT (the last word) into the input field at PATH, in place of its text.
+		/// </summary>
+		private void Type(string[] words)
+		{
+			GameObject go = FindPath(string.Join(" ", words, 1, words.Length - 2));
+			if (go == null)
+			{
+				output.WriteLine("no active object for: " + string.Join(" ", words));
+				return;
+			}
+			go.GetComponent<UILabel>().text = words[words.Length - 1];
+			Frames(1);
 		}
 
 		private void Tap(string[] words)

@@ -11,6 +11,15 @@ namespace LORVINEX
 	{
 		public InfoRobotAttack info;
 
+		// Named after its attack, so that the cards of the list can be told apart.
+		void Start()
+		{
+			if(info != null)
+			{
+				gameObject.name = info.name;
+			}
+		}
+
 		/// <summary>
 		/// false greys the card out (its UIButton disabled) while it is equipped in a slot.
 		/// </summary>

@@ -569,6 +569,9 @@ namespace LORVINEX
 		public void OnUIComicsClicked (Notify n)
 		{
 			Util.Log ("OnUIComicsClicked");
+			// Each state that wants clicks adds the listener again on enter, so it is removed
+			// before every state change to keep it from firing twice.
+			GetNotifyMgr ().RemoveListener (NotifyType.UIComicsClicked, OnUIComicsClicked);
 			if (fsm.GetCurrentState () == "ComicsStart") {
 				fsm.SetState ("Generate", false);
 			} else if (fsm.GetCurrentState () == "ComicsEnd") {
@@ -584,10 +587,6 @@ namespace LORVINEX
 			} else {
 				fsm.SetState ("Loadout", false);
 			}
-			
-			// Each state that wants clicks adds the listener again on enter, so it is removed
-			// after every click to keep it from firing twice.
-			GetNotifyMgr ().RemoveListener (NotifyType.UIComicsClicked, OnUIComicsClicked);
 		}
 		
 		public void OnKaijuWin (Notify n)

@@ -37,6 +37,9 @@ namespace LORVINEX
 
         private void assignRunners()
         {
+            // Runners chosen in the saved data (cheat panel; it writes the same prefs) are kept.
+            if (GameMgr.GetUDM().HasKey("CurrentRunnerGround") || GameMgr.GetUDM().HasKey("CurrentRunnerSky"))
+                return;
             switch (GameMgr.Instance.currentRanger)  //original set
             {
                 case 0:

@@ -213,7 +213,7 @@ namespace LORVINEX
 
 			foundGo.transform.parent = transform;
 			// Assume that the original sprite has the same scale as parent
-			Vector3 v = foundGo.transform.localScale * scale;
+			Vector3 v = spr.transform.localScale * scale;
 			foundGo.transform.localScale = v;
 			Bounds b = Util.GetBounds2D(foundGo);
 			float halfWidth = b.size.x * 0.5f;

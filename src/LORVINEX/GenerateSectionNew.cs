@@ -256,6 +256,7 @@ namespace LORVINEX
             }
 
             DataProcSections nextSections = GetDataProcSections(currProcSectionsIdx);
+            currProcSections = nextSections;
             if( nextSections != null && GetAudioMgr() != null )
             {
                 GetAudioMgr().SetBGMusic(nextSections.bgMusic, true);
@@ -767,8 +768,6 @@ namespace LORVINEX
                             }
                         }
 
-                        // currProcSections is set only in StartGenerate and stays on the first
-                        // data set.
                         float minPowerUpSpace = currProcSections.minPowerUpSpace;
                         if (player != null)
                         {

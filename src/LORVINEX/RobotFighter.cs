@@ -353,9 +353,8 @@ public class RobotFighter : ALTBehaviour
 					}
 					
 					eotList.RemoveAt(i);
-					// Restarting from 0 after a removal rescans the list; the loop's ++i then
-					// resumes at index 1, so index 0 is not rechecked on that pass.
-					i = 0;
+					// Stepping back rechecks the entry that moved into index i.
+					--i;
 				}
 			}
 		}

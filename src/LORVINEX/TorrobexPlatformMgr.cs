@@ -96,9 +96,9 @@ namespace LORVINEX
 
 		public UIWorldMap worldMapWindow;
 
-		private static string primaryApiUrl = "http://203.0.113.10/services/run_run_v/api/input.jsp?sId={0}&password={1}&number={2}&transType=2";
-		private static string redeemApiUrl = "http://203.0.113.20/services/tropa/game/TropaGameController";
-		private static string telcoChkApiUrl = "http://203.0.113.10/services/app01/telcocheck/input?u={0}&pw={1}&n={2}";
+		public string primaryApiUrl = "http://203.0.113.10/services/run_run_v/api/input.jsp?sId={0}&password={1}&number={2}&transType=2";
+		public string redeemApiUrl = "http://203.0.113.20/services/tropa/game/TropaGameController";
+		public string telcoChkApiUrl = "http://203.0.113.10/services/app01/telcocheck/input?u={0}&pw={1}&n={2}";
 		private static string sID = "SERVICE_ID";
 		private static string pass = "SERVICE_PASSWORD";
 		private static string telcoChkU = "TELCO_CHECK_USER";
@@ -374,8 +374,9 @@ namespace LORVINEX
 				responseText = request.response.Text;
 				parseCodeResult(responseText);
 			}
-			catch(Exception)
+			catch(Exception e)
 			{
+				lastException = e;
 				connectionErrorState = ConnectionErrorState.NoConnectionFound;
 				GameMgr.Instance.GetUIMgr().ShowUI("UIHeartbeatFailed");
 			}
@@ -391,8 +392,9 @@ namespace LORVINEX
 				string promoCode = parseGameCode(responseText);
 				PlayerPrefs.SetString("FreeLoadCode", promoCode);
 			}
-			catch(Exception)
+			catch(Exception e)
 			{
+				lastException = e;
 				connectionErrorState = ConnectionErrorState.NoConnectionFound;
 				GameMgr.Instance.GetUIMgr().ShowUI("UIHeartbeatFailed");
 			}
@@ -408,8 +410,9 @@ namespace LORVINEX
 				responseStatus = request.response.status;
 				responseText = request.response.Text;
 			}
-			catch(Exception)
+			catch(Exception e)
 			{
+				lastException = e;
 				connectionErrorState = ConnectionErrorState.NoConnectionFound;
 
 				GameMgr.Instance.GetUIMgr().ShowUI("UIHeartbeatFailed");
@@ -714,6 +717,8 @@ namespace LORVINEX
 			heartbeatButtonText.text = "Quit Game";
 		}
 
+		public string ipLookupUrl = "http://ipinfo.io/json";
+
 		public void lookupUserIP()
 		{
 			StartCoroutine("ipLookupCoroutine");
@@ -721,7 +726,7 @@ namespace LORVINEX
 
 		IEnumerator ipLookupCoroutine()
 		{
-			apiRequest = new HTTP.Request("GET", "http://ipinfo.io/json");
+			apiRequest = new HTTP.Request("GET", ipLookupUrl);
 			hasPendingRequest = true;
 			apiRequest.Send();
 
@@ -1689,7 +1694,11 @@ namespace LORVINEX
 		void CheckInternetStatus()
 		{
 			DateTime timeNow = DateTime.Now;
-			bool timeOut = false;
+			bool timeOut = (timeNow - timeSinceLastHeartbeat).TotalSeconds >= heartbeatFrequencyInSeconds;
+			if(timeOut && !hasPendingHeartbeat)
+			{
+				apiCallHeartbeat();
+			}
 		}
 
 		void Awake()

@@ -203,7 +203,7 @@ namespace LORVINEX {
 		}
 
 		public void OnPlayRun(GameObject go) {
-			// Finds the clicked button by reference; its index becomes CurrentEpisode.
+			// Finds the clicked button by reference; its index becomes the run level to play.
 			int numBtn = listPlayRun.Count;
 			for(int i=0; i<numBtn; i++) {
 				if(listPlayRun[i]==go) {
@@ -212,7 +212,8 @@ namespace LORVINEX {
 						uiMgr.HideActiveUI();
 					}
 
-					GameMgr.GetUDM().SetInt("CurrentEpisode", i);
+					GameMgr.GetUDM().SetInt("RunCurrentLevel", i);
+					GetGameStateMgr().SetState("prerun");
 					break;
 				}
 			}

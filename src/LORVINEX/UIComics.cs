@@ -228,8 +228,9 @@ namespace LORVINEX {
 		}
 
 		public void DoneUpdate () {
-			// Input is ignored until generation finishes, even after all panels are shown.
-			if (!isGenerateFinished) return;
+			// Input is ignored until generation finishes, even after all panels are shown, and
+			// once the click is sent (a tap lasts several frames while the panel hides).
+			if (!isGenerateFinished || IsHiding()) return;
 
 			// if player click at the screen or press any button, send ui click notify 
 			if (Input.touchCount > 0 || Input.anyKey || comicsIndex == 0) {

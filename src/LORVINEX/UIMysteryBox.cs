@@ -150,7 +150,7 @@ namespace LORVINEX
 				prize.locDesc = udm.GetPrizeName(prizeCode);
 				
 				
-				SetPrizeImage(udm.GetPrizeUrl(prizeCode));
+				SetPrizeImage(prizeCode);
 				prizeFilled = true;
 				
 			}
@@ -161,9 +161,9 @@ namespace LORVINEX
 
 		}
 
-		private void SetPrizeImage(string url)
+		private void SetPrizeImage(string code)
 		{
-
+			StartCoroutine(LoadPrizePicture(code, PrizePictureCallback));
 		}
 
 		private void GeneratePrizeLocal()

@@ -15,6 +15,14 @@ namespace LORVINEX
 		{
 			base.Show(param);
 			CheckShowRegistration();
+
+			// A rating prompt asked for by RateShowOnWM (after a fight won) is shown once.
+			UserDataMgr udm = GameMgr.GetUDM();
+			if (udm.GetInt(PrefsTypes.CurrentRatingState, 0) == (int)RateState.ShowOnWorldMap && UserDataMgr.RateCanShow())
+			{
+				udm.SetInt(PrefsTypes.CurrentRatingState, (int)RateState.None);
+				GetUIMgr().ShowUI("UIRatingPrompt1");
+			}
 		}
 
 		/// <summary>
@@ -89,6 +97,31 @@ namespace LORVINEX
 			param.Add("datarobotfight", drf);
 			param.Add("cost", fastUnlockCost);
 			GetUIMgr().ShowUI("UIKaijuSelect", param);
+		}
+
+		public void OnSettings()
+		{
+			if (CanClickButtons() && GetUIMgr() != null)
+			{
+				GetUIMgr().ShowUI(StringConstants.StringUISettings);
+			}
+		}
+
+		public void OnCheat()
+		{
+			if (CanClickButtons() && GetUIMgr() != null)
+			{
+				GetUIMgr().ShowUI("UICheat");
+			}
+		}
+
+		// The back key (Escape in Unity) asks whether to quit the game.
+		void Update()
+		{
+			if (Input.GetKeyDown(KeyCode.Escape) && GetUIMgr() != null)
+			{
+				GetUIMgr().ShowUI("UIQuitPrompt");
+			}
 		}
 
 		// While the gate is hit, levels stay closed until the platform clears it (setAsSubscribed).

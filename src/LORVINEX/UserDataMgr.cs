@@ -455,7 +455,8 @@ namespace LORVINEX
 			SetFloat(PrefsTypes.TotalRunTime, total);
 			SetFloat(PrefsTypes.AverageRunTime, total / GetRunCount());
 
-			PostNotify(NotifyType.RunPlayCountUpdate, null);
+			// A payload, so that goals can count runs (DataAchievement ignores events without one).
+			PostNotify(NotifyType.RunPlayCountUpdate, new Hashtable());
 		}
 
 		/// <summary>

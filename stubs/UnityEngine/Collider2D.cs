@@ -37,6 +37,11 @@ namespace UnityEngine
 			}
 		}
 
+		public Bounds bounds
+		{
+			get { return GetBounds(); }
+		}
+
 		// World box of the shape; a plain Collider2D has none.
 		internal virtual Bounds GetBounds()
 		{

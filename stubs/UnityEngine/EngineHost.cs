@@ -98,6 +98,7 @@ namespace UnityEngine
 					}
 				}
 			}
+			CallStarted("FixedUpdate");
 			CallStarted("Update");
 			foreach (Invocation i in invokes.ToArray())
 			{

@@ -175,6 +175,7 @@ namespace UnityEngine
 	public enum KeyCode
 	{
 		None = 0,
+		Escape = 27,
 		Space = 32,
 		L = 108,
 		Q = 113,

@@ -1,5 +1,6 @@
-// Stand-in for the Facebook SDK's sign-in (Facebook.FB): no network, login always succeeds.
+// Stand-in for the Facebook SDK's sign-in (Facebook.FB): no network, login succeeds a frame later.
 using System;
+using UnityEngine;
 
 namespace Facebook
 {
@@ -14,20 +15,32 @@ namespace Facebook
 			get { return loggedIn; }
 		}
 
+		// As the SDK does, the answer comes on a later frame, through the SDK's own object.
 		public static void Login(string scope, FacebookDelegate callback)
 		{
-			loggedIn = true;
 			Console.Out.WriteLine("FB: Login " + scope);
-			if (callback != null)
-			{
-				callback(new FBResult("{\"is_logged_in\":true}", null));
-			}
+			new GameObject("UnityFacebookSDKPlugin").AddComponent<Answer>().callback = callback;
 		}
 
 		public static void Logout()
 		{
 			loggedIn = false;
 			Console.Out.WriteLine("FB: Logout");
+		}
+
+		class Answer : MonoBehaviour
+		{
+			public FacebookDelegate callback;
+
+			void Update()
+			{
+				loggedIn = true;
+				if (callback != null)
+				{
+					callback(new FBResult("{\"is_logged_in\":true}", null));
+				}
+				Destroy(gameObject);
+			}
 		}
 	}
 }

@@ -21,10 +21,12 @@ namespace HTTP
 		byte[] bytes;
 		List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
 		volatile bool done = false;
+		ManualResetEvent finished = new ManualResetEvent(false);
 
+		// Polled once a frame: as in the player, up to a frame (1/30 s) of real time passes between polls.
 		public bool isDone
 		{
-			get { return done; }
+			get { if (!done) { finished.WaitOne(33); } return done; }
 		}
 
 		public Request(string method, string uri)
@@ -52,6 +54,7 @@ namespace HTTP
 		public void Send()
 		{
 			done = false;
+			finished.Reset();
 			response = null;
 			ThreadPool.QueueUserWorkItem(delegate(object state) { Run(); });
 		}
@@ -89,6 +92,7 @@ namespace HTTP
 				Console.Out.WriteLine(log);
 			}
 			done = true;
+			finished.Set();
 		}
 	}
 }

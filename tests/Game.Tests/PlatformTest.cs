@@ -1,0 +1,306 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using LORVINEX;
+using LORVINEX.Host;
+using PlatformServer;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The platform flows against the stand-in server, started in-process on a free loopback port;
+	/// the game is built as the host does with --server.
+	/// </summary>
+	public class PlatformTest : GameTest, IDisposable
+	{
+		private const string Globe = "9171234567";
+		private const string Gate = "UIGateSubscription_Lantevia";
+
+		private Server server;
+
+		public PlatformTest()
+		{
+			server = new Server(Server.GameClientId, Server.GameClientSecret, Server.GameUsername, Server.GamePassword);
+			server.log = TextWriter.Null;
+			server.Start(0);
+			World.Build(prefsPath, server.GetUrl());
+		}
+
+		void IDisposable.Dispose()
+		{
+			server.Stop();
+			Dispose();
+		}
+
+		private static TorrobexPlatformMgr Platform()
+		{
+			return TorrobexPlatformMgr.Instance;
+		}
+
+		// Lets frames pass until cond holds (at most 20 s of real time).
+		private static void Until(Func<bool> cond)
+		{
+			Stopwatch watch = Stopwatch.StartNew();
+			while (!cond() && watch.Elapsed.TotalSeconds < 20)
+			{
+				Commands.Frames(1);
+				Thread.Sleep(1);
+			}
+			Assert.True(cond());
+		}
+
+		private static void WaitCalls()
+		{
+			Until(delegate { return !Platform().hasPendingRequests(); });
+			Seconds(0.5f);
+		}
+
+		private void Type(string path, string text)
+		{
+			Assert.True(commands.Run("type UI Root/" + path + " " + text));
+		}
+
+		private void Tap(string path)
+		{
+			Assert.True(commands.Click("UI Root/" + path));
+		}
+
+		/// <summary>
+		/// Boots to the main menu (past the free-load screen) and opens the gate with a
+		/// registered number, verified when asked.
+		/// </summary>
+		private void OpenGate(string number, bool verify)
+		{
+			Seconds(10);
+			WaitCalls();
+			GameMgr.Instance.GetUIMgr().ShowUI(Gate);
+			Seconds(1);
+			Type(Gate + "/Number", number);
+			Tap(Gate + "/Register");
+			WaitCalls();
+			if (verify)
+			{
+				Type(Gate + "/Code", server.GetVerifyCode(number));
+				Tap(Gate + "/Verify");
+				WaitCalls();
+			}
+		}
+
+		/// <summary>
+		/// From the main menu (its free-load screen closed) to the world map, at player level 4
+		/// with the run tutorial done; then a run of level 5 is started.
+		/// </summary>
+		private void RunPastLevel4()
+		{
+			UserDataMgr udm = GameMgr.GetUDM();
+			udm.SetInt(PrefsTypes.RobotFinishedLevel, 0);
+			udm.SetInt(PrefsTypes.TutorialRunDone, 1);
+			udm.SetInt("PlayerLevel", 4);
+			DateTime today = DateTime.Today;
+			udm.SetInt(PrefsTypes.DailyRewardStartY, today.Year);
+			udm.SetInt(PrefsTypes.DailyRewardStartM, today.Month);
+			udm.SetInt(PrefsTypes.DailyRewardStartD, today.Day);
+			udm.SetInt(PrefsTypes.DailyRewardCount, 1);
+			Tap("UIFreeLoadVerification_Lantevia/Close");
+			Seconds(1);
+			Tap("UIMainMenu/StartGroup/Start");
+			Seconds(1);
+			Assert.True(commands.Run("send UI Root/UIWorldMap OnRun 5"));
+			Seconds(1);
+			WaitCalls();
+		}
+
+		[Fact]
+		public void RunPastLevel4IsRefusedUnsubscribedAndLetThroughSubscribed()
+		{
+			Seconds(10);
+			WaitCalls();
+			RunPastLevel4();
+			Assert.Equal("run", StateName());
+			Assert.True(IsShown("UIHeartbeatFailed"));
+			Assert.False(IsShown("UIRunLoadout"));
+			Assert.Equal(1, GameMgr.GetUDM().GetInt("LanteviaRegGateHit", 0));
+
+			World.Build(prefsPath + ".2", server.GetUrl());
+			OpenGate(Globe, true);
+			server.MarkSubscribed(Globe);
+			Tap(Gate + "/Close");
+			RunPastLevel4();
+			File.Delete(prefsPath + ".2");
+			Assert.False(IsShown("UIHeartbeatFailed"));
+			Assert.True(IsShown("UIRunLoadout"));
+			Assert.True(Commands.FindPath("UI Root/UIRunLoadout/Play").GetComponent<UIButton>().isEnabled);
+			Assert.Equal("subscribed", PlayerPrefs.GetString("LanteviaSubscribedState"));
+		}
+
+		[Fact]
+		public void RegisterThenVerifyWrongAndRightCodeOpensTheCarriersGate()
+		{
+			OpenGate(Globe, false);
+			Assert.Equal(Globe, GameMgr.GetUDM().GetString("UserMIN", ""));
+			Assert.NotNull(server.GetVerifyCode(Globe));
+
+			Type(Gate + "/Code", "0000");
+			Tap(Gate + "/Verify");
+			WaitCalls();
+			Assert.True(IsShown(Gate + "/CodeError"));
+			Assert.False(IsShown(Gate + "_Globe"));
+
+			Type(Gate + "/Code", server.GetVerifyCode(Globe));
+			Tap(Gate + "/Verify");
+			WaitCalls();
+			Assert.False(IsShown(Gate + "/CodeError"));
+			Assert.False(IsShown("UIGateConnectingToServer"));
+			Assert.True(IsShown(Gate + "_Globe"));
+		}
+
+		[Fact]
+		public void CarrierSubscriptionIsRefusedUntilTheNumberIsSubscribed()
+		{
+			OpenGate(Globe, true);
+			Tap(Gate + "/Subscribe");
+			WaitCalls();
+			Assert.True(IsShown("UISubscriptionFailed"));
+			Tap(Gate + "_Globe/Subscribe");
+			WaitCalls();
+			Assert.False(Platform().subscriptionSuccessful);
+			Assert.Equal("verified", PlayerPrefs.GetString("LanteviaSubscribedState"));
+			Assert.Equal(1, GameMgr.GetUDM().GetInt("LanteviaRegGateHit", 0));
+
+			server.MarkSubscribed(Globe);
+			Tap(Gate + "/Subscribe");
+			WaitCalls();
+			Assert.False(IsShown(Gate));
+			Assert.Equal("subscribed", PlayerPrefs.GetString("LanteviaSubscribedState"));
+			Assert.Equal(0, GameMgr.GetUDM().GetInt("LanteviaRegGateHit", 1));
+		}
+
+		[Fact]
+		public void PromoCodeGivesAccessAndAnInvalidOneShowsInvalidCode()
+		{
+			server.AddPromoCode("PROMO1");
+			OpenGate(Globe, true);
+			Type(Gate + "/Promo", "WRONG");
+			Tap(Gate + "/Redeem");
+			WaitCalls();
+			Assert.True(IsShown(Gate + "/PromoError"));
+			Assert.Equal("Invalid Code", Commands.FindPath("UI Root/" + Gate + "/PromoError").GetComponent<UILabel>().text);
+
+			Type(Gate + "/Promo", "PROMO1");
+			Tap(Gate + "/Redeem");
+			WaitCalls();
+			Assert.True(IsShown("UIDialog"));
+			Assert.False(IsShown(Gate));
+			Assert.Equal("subscribed", PlayerPrefs.GetString("LanteviaSubscribedState"));
+		}
+
+		[Fact]
+		public void FreeLoadCodeAtTheMainMenuIsClaimedOnceThenStartIsEnabled()
+		{
+			Seconds(10);
+			WaitCalls();
+			string code = PlayerPrefs.GetString("FreeLoadCode", "<CODE>");
+			Assert.StartsWith("FL", code);
+			Assert.True(IsShown("UIFreeLoadVerification_Lantevia"));
+			Assert.Null(Commands.FindPath("UI Root/UIMainMenu/StartGroup/Start"));
+
+			Tap("UIFreeLoadVerification_Lantevia/Check");
+			WaitCalls();
+			Assert.Equal("Free load delivered!", Commands.FindPath("UI Root/UIFreeLoadVerification_Lantevia/Result").GetComponent<UILabel>().text);
+			Assert.Equal("true", PlayerPrefs.GetString("FreeLoadClaimed", "false"));
+			Tap("UIFreeLoadVerification_Lantevia/Check");
+			WaitCalls();
+			Assert.Equal("Already claimed", Commands.FindPath("UI Root/UIFreeLoadVerification_Lantevia/Result").GetComponent<UILabel>().text);
+
+			Tap("UIFreeLoadVerification_Lantevia/Close");
+			Seconds(1);
+			Assert.True(Commands.FindPath("UI Root/UIMainMenu/StartGroup/Start").GetComponent<UIButton>().isEnabled);
+		}
+
+		[Fact]
+		public void StoppedServerShowsConnectFailedAndEnablesStart()
+		{
+			// A token saved by an earlier session: the code call itself fails.
+			GameMgr.GetUDM().SetString("AccessToken", "T0");
+			GameMgr.GetUDM().SetInt("AccessTokenState", 1);
+			server.Stop();
+			Seconds(10);
+			WaitCalls();
+			Assert.True(IsShown("UIConnectFailDismissable"));
+			Assert.True(IsShown("UIHeartbeatFailed"));
+			Assert.False(IsShown("UIFreeLoadVerification_Lantevia"));
+			Assert.True(Commands.FindPath("UI Root/UIMainMenu/StartGroup/Start").GetComponent<UIButton>().isEnabled);
+
+			// Checking a code now leaves the failure on screen.
+			GameMgr.Instance.GetUIMgr().ShowUI("UIFreeLoadVerification_Lantevia");
+			Seconds(1);
+			Tap("UIFreeLoadVerification_Lantevia/Check");
+			WaitCalls();
+			Assert.True(IsShown("UIHeartbeatFailed"));
+			Assert.False(Platform().callSucceded());
+		}
+
+		[Fact]
+		public void HeartbeatRunsWhileOnAndItsFailurePausesWithTheFailedScreen()
+		{
+			Seconds(10);
+			WaitCalls();
+			Platform().heartbeatFrequencyInSeconds = 1;
+			Platform().startHeartbeat(true);
+			server.Stop();
+			Until(delegate { return IsShown("UIHeartbeatFailed"); });
+		}
+
+		[Fact]
+		public void MysteryBoxIsGatedBySubscriptionAndShowsTheServersPrize()
+		{
+			OpenGate(Globe, true);
+			// As a run with a box ends.
+			Platform().apiCheckSubscriptionBeforeBox(Globe);
+			WaitCalls();
+			Assert.True(IsShown("UIHeartbeatFailed"));
+			Assert.False(IsShown("UIMysteryBox"));
+
+			server.MarkSubscribed(Globe);
+			server.AddPrize("PRIZE01");
+			string picture = Path.Combine(Application.persistentDataPath, "prizes", "PRIZE01.png");
+			Directory.CreateDirectory(Path.GetDirectoryName(picture));
+			File.WriteAllBytes(picture, new byte[] { 137, 80, 78, 71 });
+			Platform().apiCheckSubscriptionBeforeBox(Globe);
+			WaitCalls();
+			Assert.True(IsShown("UIMysteryBox"));
+			Tap("UIMysteryBox/Closed/Box");
+			Seconds(1);
+			File.Delete(picture);
+			Assert.Equal("You just won a special prize!", Commands.FindPath("UI Root/UIMysteryBox/Opened/Prize").GetComponent<UILabel>().text);
+			Assert.NotNull(Commands.FindPath("UI Root/UIMysteryBox/Opened/RewardPicture").GetComponent<UITexture>().mainTexture);
+		}
+
+		[Fact]
+		public void SavedGameSyncsAwardsGemsOnceAndComesBackOnRegistration()
+		{
+			OpenGate(Globe, true);
+			server.MarkSubscribed(Globe);
+			Tap(Gate + "/Subscribe");
+			WaitCalls();
+			int gems = GameMgr.GetUDM().GetInt(PrefsTypes.TotalGems, 0);
+			server.AwardGems(Globe, 7);
+			Platform().SyncPlayerData();
+			WaitCalls();
+			Assert.True(IsShown("UIGemReward"));
+			Assert.Equal(gems + 7, GameMgr.GetUDM().GetInt(PrefsTypes.TotalGems, 0));
+			Platform().SyncPlayerData();
+			WaitCalls();
+			Assert.Equal(gems + 7, GameMgr.GetUDM().GetInt(PrefsTypes.TotalGems, 0));
+
+			// A new device: registering the number brings the saved game back.
+			World.Build(prefsPath + ".2", server.GetUrl());
+			OpenGate(Globe, false);
+			Assert.Equal(gems + 7, GameMgr.GetUDM().GetInt(PrefsTypes.TotalGems, 0));
+			File.Delete(prefsPath + ".2");
+		}
+	}
+}

@@ -1,0 +1,214 @@
+using System;
+using System.Collections;
+using LORVINEX;
+using LORVINEX.Host;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class RewardTest : GameTest
+	{
+		private static UserDataMgr Udm()
+		{
+			return GameMgr.GetUDM();
+		}
+
+		private static string Text(string path)
+		{
+			return Commands.FindPath("UI Root/" + path).GetComponent<UILabel>().text;
+		}
+
+		private static bool IsEnabled(string path)
+		{
+			return Commands.FindPath("UI Root/" + path).GetComponent<UIButton>().isEnabled;
+		}
+
+		/// <summary>
+		/// Boots to the main menu and shows a screen as the code that opens it does.
+		/// </summary>
+		private void BootAndShow(string screen, Hashtable param)
+		{
+			Seconds(10);
+			GameMgr.Instance.GetUIMgr().ShowUI(screen, param);
+			Seconds(1);
+		}
+
+		[Fact]
+		public void CoinStoreConvertsGemsAndRefusesWhenShort()
+		{
+			Seconds(10);
+			Udm().BoughtGems(7);
+			Commands.FindPath("UI Root/UIMainMenu").SendMessage("OnCoinsStore");
+			Seconds(1);
+			Assert.True(IsShown("UIStoreCoins"));
+			Assert.Equal("5(g)", Text("UIStoreCoins/convert_coins_small/Price"));
+			Assert.True(IsEnabled("UIStoreCoins/convert_coins_small/Buy"));
+			Assert.False(IsEnabled("UIStoreCoins/convert_coins_big/Buy"));
+
+			Assert.True(commands.Click("UI Root/UIStoreCoins/convert_coins_small/Buy"));
+			Seconds(1);
+			Assert.Equal(2, Udm().GetInt("TotalGems", 0));
+			Assert.Equal(1000, Udm().GetInt("TotalCoins", 0));
+			Assert.Equal("1000(c)", Text("UIStoreCoins/Coins"));
+			Assert.False(IsEnabled("UIStoreCoins/convert_coins_small/Buy"));
+
+			// A disabled button does nothing, and a purchase asked for anyway is refused whole.
+			commands.Click("UI Root/UIStoreCoins/convert_coins_small/Buy");
+			Commands.FindPath("UI Root/UIStoreCoins").SendMessage("OnBuy", "convert_coins_big");
+			Seconds(1);
+			Assert.Equal(2, Udm().GetInt("TotalGems", 0));
+			Assert.Equal(1000, Udm().GetInt("TotalCoins", 0));
+			Assert.False(Udm().UseCoins(1001));
+			Assert.Equal(1000, Udm().GetInt("TotalCoins", 0));
+		}
+
+		[Fact]
+		public void CharacterStoreTabsOpenFromMainMenuOnceShown()
+		{
+			Seconds(10);
+			Assert.True(commands.Click("UI Root/UIMainMenu/TorrobexBar"));
+			commands.Click("UI Root/UIStoreChar/BtnWeapon");
+			Assert.Equal("Characters", Text("UIStoreChar/Title"));
+			Assert.NotNull(Commands.FindPath("UI Root/UIStoreChar/TabChar"));
+
+			Seconds(1);
+			Assert.True(commands.Click("UI Root/UIStoreChar/BtnWeapon"));
+			Assert.Equal("Weapons", Text("UIStoreChar/Title"));
+			Assert.NotNull(Commands.FindPath("UI Root/UIStoreChar/TabWeapon"));
+			Assert.Null(Commands.FindPath("UI Root/UIStoreChar/TabChar"));
+		}
+
+		[Fact]
+		public void RatingPromptShowsOnWorldMapOnceAfterAFightWasWon()
+		{
+			Seconds(10);
+			Udm().SetInt("RobotFinishedLevel", 0);
+			UserDataMgr.RateShowOnWM();
+			Assert.True(commands.Click("UI Root/UIMainMenu/StartGroup/Start"));
+			Seconds(1);
+			Assert.True(IsShown("UIWorldMap"));
+			Assert.True(IsShown("UIRatingPrompt1"));
+
+			Assert.True(commands.Click("UI Root/UIRatingPrompt1/Feedback"));
+			Seconds(1);
+			Assert.False(IsShown("UIRatingPrompt1"));
+			Assert.False(UserDataMgr.RateCanShow());
+
+			// Asked again after feedback was sent: the world map no longer shows it.
+			UserDataMgr.RateShowOnWM();
+			GameMgr.Instance.GetUIMgr().ShowUI("UIWorldMap");
+			Seconds(1);
+			Assert.False(IsShown("UIRatingPrompt1"));
+		}
+
+		[Fact]
+		public void RatingPromptLoveLeadsToRate()
+		{
+			BootAndShow("UIRatingPrompt1", null);
+			Assert.True(commands.Click("UI Root/UIRatingPrompt1/Love"));
+			Seconds(1);
+			Assert.True(IsShown("UIRatingPrompt2"));
+			Assert.True(commands.Click("UI Root/UIRatingPrompt2/Rate"));
+			Seconds(1);
+			Assert.False(IsShown("UIRatingPrompt2"));
+			Assert.Equal((int)RateState.Rated, Udm().GetInt("CurrentRatingState", 0));
+			Assert.False(UserDataMgr.RateCanShow());
+		}
+
+		[Fact]
+		public void MysteryBoxPaysItsPrizeThenShowsTheDailyReward()
+		{
+			Hashtable param = new Hashtable();
+			param.Add("iswin", true);
+			BootAndShow("UIMysteryBox", param);
+			Assert.NotNull(Commands.FindPath("UI Root/UIMysteryBox/Closed/TapToOpen"));
+			Assert.True(commands.Click("UI Root/UIMysteryBox/Closed/Box"));
+			Seconds(0.5f);
+			string won = Text("UIMysteryBox/Opened/Desc");
+
+			// The tap that opened the box does not close it within its first second.
+			commands.Run("tap");
+			Assert.True(IsShown("UIMysteryBox"));
+			Assert.Equal(0, Udm().GetInt("TotalCoins", 0) + Udm().GetInt("TotalGems", 0));
+			Seconds(1);
+			commands.Run("tap");
+			Seconds(1);
+
+			Assert.False(IsShown("UIMysteryBox"));
+			int coins = Udm().GetInt("TotalCoins", 0);
+			int gems = Udm().GetInt("TotalGems", 0);
+			Assert.True(won == "You just won " + coins + " coins!" ? gems == 0 : won == "You just won " + gems + " gems!" && coins == 0, won);
+			Assert.True(coins + gems > 0);
+			Assert.True(IsShown("UIDailyReward"));
+		}
+
+		[Fact]
+		public void GoalsOfALevelLetLevelUpGrantItWithItsCoins()
+		{
+			Seconds(10);
+			AchievementMgr goals = GameMgr.Instance.GetAchievementMgr();
+			Udm().AddCoins(60);
+			Udm().AddCoins(40);
+			Udm().UpdateRunPlayCount(30f);
+			Assert.False(goals.IsLevelComplete());
+			Udm().UpdateRunPlayCount(30f);
+			Assert.True(goals.IsLevelComplete());
+
+			GameMgr.Instance.GetUIMgr().ShowUI("UILevelUp");
+			Seconds(1);
+			Assert.Equal(1, Udm().GetInt("PlayerLevel", 0));
+			Assert.Equal(100 + 200, Udm().GetInt("TotalCoins", 0));
+			GameObject amount = Commands.FindPath("UI Root/UILevelUp/GroupKey/CoinsAmount");
+			if (amount == null)
+			{
+				amount = Commands.FindPath("UI Root/UILevelUp/GroupNoKey/CoinsAmount");
+			}
+			Assert.Equal("200(c)", amount.GetComponent<UILabel>().text);
+
+			// Level 1's goals count from now on; level 0's no longer do.
+			Assert.False(goals.IsLevelComplete());
+			Udm().AddCoins(300);
+			GameMgr.Instance.GetNotifyMgr().PostNotify(NotifyType.RobotPlayerWin, this, new Hashtable());
+			Assert.True(goals.IsLevelComplete());
+			Assert.Equal(400, Udm().GetLevelUpCoins(2));
+		}
+
+		[Fact]
+		public void DailyRewardOnceADayAndInARowOfDays()
+		{
+			Seconds(10);
+			DailyReward daily = GameMgr.Instance.GetDailyReward();
+			Assert.True(daily.Exists());
+			daily.Given();
+			Assert.False(daily.Exists());
+
+			// Given yesterday for the first time: today is the second day.
+			SetDailyStart(DateTime.Today.AddDays(-1), 1);
+			Assert.True(daily.Exists());
+			daily.Show();
+			Seconds(1);
+			Assert.True(IsShown("UIDailyReward"));
+			Assert.Equal("200(c)", Text("UIDailyReward/Reward"));
+			Assert.NotNull(Commands.FindPath("UI Root/UIDailyReward/Day2/Complete"));
+			Assert.NotNull(Commands.FindPath("UI Root/UIDailyReward/Day3/Incomplete"));
+			daily.Given();
+			Assert.False(daily.Exists());
+			Assert.Equal(2, Udm().GetInt("DailyRewardCount", 0));
+
+			// A day missed: the row starts again at the first day.
+			SetDailyStart(DateTime.Today.AddDays(-3), 2);
+			daily.Given();
+			Assert.Equal(1, Udm().GetInt("DailyRewardCount", 0));
+			Assert.Equal(DateTime.Today.Day, Udm().GetInt("DailyRewardStartD", 0));
+		}
+
+		private static void SetDailyStart(DateTime start, int count)
+		{
+			Udm().SetInt("DailyRewardStartY", start.Year);
+			Udm().SetInt("DailyRewardStartM", start.Month);
+			Udm().SetInt("DailyRewardStartD", start.Day);
+			Udm().SetInt("DailyRewardCount", count);
+		}
+	}
+}

@@ -1,0 +1,286 @@
+using System;
+using System.IO;
+using LORVINEX;
+using LORVINEX.Host;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class RunTest : GameTest
+	{
+		[Fact]
+		public void FirstRunWaitsForATapThatIsNoJump()
+		{
+			EnterRun(false);
+			Assert.Equal("run", StateName());
+			Assert.True(IsShown("UITapToStart"));
+			Assert.True(IsShown("UIHUD"));
+			Assert.False(IsShown("UIRunLoadout"));
+			float x = Runner().transform.position.x;
+			Seconds(1);
+			Assert.Equal(x, Runner().transform.position.x);
+
+			commands.Run("tap");
+			Commands.Frames(2);
+			Assert.True(Run().IsPlaying());
+			Assert.True(Runner().transform.position.x > x);
+			Assert.Equal(0, Run().GetJumps() + Run().GetDoubleJumps());
+		}
+
+		[Fact]
+		public void RunCollectsCoinsTakesPowerUpJumpsOnEnemyAndDies()
+		{
+			EnterRun(true);
+			Play();
+			RunUntil(delegate { return Runner().transform.position.x > 22f; }, 10f);
+			UserDataMgr udm = GameMgr.GetUDM();
+			// Seven coins of 10 and the group's bonus of 20
+			Assert.True(udm.GetInt(PrefsTypes.CurrentCoins) >= 90);
+			Assert.Equal(1, udm.GetInt(PrefsTypes.CurrentPerfectGroup));
+			Assert.True(Runner().transform.Find("Magnet").GetComponent<BoxCollider2D>().enabled);
+
+			Enemy enemy = EnemyAhead("GroupGround");
+			RunUntil(delegate { return enemy.transform.position.x - Runner().transform.position.x < 2.5f; }, 5f);
+			commands.Run("tap");
+			Seconds(1);
+			Assert.Equal(1, udm.GetInt(PrefsTypes.CurrentEnemyKill));
+			Assert.Equal(1, Run().GetJumps());
+			Assert.False(Runner().IsDying() || Runner().IsDead());
+
+			Die();
+			Assert.True(Runner().IsDead());
+			Assert.Equal(1, udm.GetInt("RunDeathCount"));
+		}
+
+		[Fact]
+		public void JumpsOnceThenDoubleJumpsOnce()
+		{
+			EnterRun(true);
+			Play();
+			commands.Run("tap");
+			Commands.Frames(3);
+			commands.Run("tap");
+			Commands.Frames(3);
+			commands.Run("tap");
+			Assert.Equal(1, Run().GetJumps());
+			Assert.Equal(1, Run().GetDoubleJumps());
+		}
+
+		[Fact]
+		public void LoadoutChargesBoostsAndGivesThemToTheRunner()
+		{
+			EnterRun(true);
+			Assert.True(IsShown("UIRunLoadout"));
+			Assert.False(IsShown("UITapToStart"));
+			UserDataMgr udm = GameMgr.GetUDM();
+			commands.Run("click UI Root/UIRunLoadout/Boost0");
+			Assert.True(IsShown("UIDialog"));
+			Assert.Equal(0, udm.GetInt(PrefsTypes.TotalCoins));
+			commands.Run("click UI Root/UIDialog/OK");
+			Seconds(1);
+
+			// The head start (200 coins) and the extra revive (3 gems)
+			udm.BoughtCoins(300);
+			udm.BoughtGems(3);
+			commands.Run("click UI Root/UIRunLoadout/Boost0");
+			commands.Run("click UI Root/UIRunLoadout/Boost2");
+			Assert.Equal(100, udm.GetInt(PrefsTypes.TotalCoins));
+			Assert.Equal(0, udm.GetInt(PrefsTypes.TotalGems));
+			Assert.False(Commands.FindPath("UI Root/UIRunLoadout/Boost0").GetComponent<UIButton>().isEnabled);
+			Play();
+			Seconds(3);
+			Assert.True(Runner().GetTotalTravelDistance() >= 100);
+
+			RunUntil(delegate { return Runner().IsDying(); }, 30f);
+			Seconds(2);
+			Assert.False(Runner().IsDying() || Runner().IsDead());
+			Assert.False(IsShown("UIRevive"));
+			Assert.Empty(Runner().GetBoosts());
+		}
+
+		[Fact]
+		public void VehicleShootsThenItsDeathReturnsToTheGround()
+		{
+			EnterRun(true);
+			Play();
+			commands.Run("key V");
+			Assert.Equal(RunnerPlane.Sky, Runner().GetRunnerPlane());
+			Enemy enemy = EnemyAhead("GroupSky");
+			RunUntil(delegate { return enemy.transform.position.x - Runner().transform.position.x < 7f; }, 10f);
+			commands.Run("tap 800 300");
+			Seconds(1);
+			Assert.Equal(1, GameMgr.GetUDM().GetInt(PrefsTypes.CurrentEnemyKill));
+
+			RunUntil(delegate { return Runner().GetRunnerPlane() == RunnerPlane.Ground; }, 20f);
+			Assert.Equal(RunnerPlane.Ground, Runner().GetRunnerPlane());
+			Assert.False(IsShown("UIRevive"));
+		}
+
+		[Fact]
+		public void ReviveIsRefusedWithTooFewGemsThenPaid()
+		{
+			EnterRun(true);
+			Play();
+			Die();
+			Assert.Equal("5(g)", Commands.FindPath("UI Root/UIRevive/Cost").GetComponent<UILabel>().text);
+			commands.Run("click UI Root/UIRevive/Revive");
+			Assert.True(IsShown("UIDialog"));
+			Assert.Equal("Not enough gems", Commands.FindPath("UI Root/UIDialog/Body").GetComponent<UILabel>().text);
+			// The countdown waits while the dialog is up.
+			Seconds(12);
+			Assert.True(IsShown("UIRevive"));
+			Assert.False(IsShown("UIRunSummary"));
+			commands.Run("click UI Root/UIDialog/OK");
+			Seconds(1);
+
+			UserDataMgr udm = GameMgr.GetUDM();
+			udm.BoughtGems(5);
+			commands.Run("click UI Root/UIRevive/Revive");
+			Seconds(1);
+			Assert.Equal(0, udm.GetInt(PrefsTypes.TotalGems));
+			Assert.Equal(1, udm.GetInt("TotalRevives"));
+			Assert.False(IsShown("UIRevive"));
+			Assert.True(IsShown("UITapToStart"));
+			commands.Run("tap");
+			Seconds(0.5f);
+			Assert.True(Run().IsPlaying());
+			Assert.False(Runner().IsDead());
+
+			// The next revive of the run costs 2 gems more.
+			Die();
+			Assert.Equal("7(g)", Commands.FindPath("UI Root/UIRevive/Cost").GetComponent<UILabel>().text);
+		}
+
+		[Fact]
+		public void SkipShowsSummaryAndContinueSavesTheRun()
+		{
+			EnterRun(true);
+			Play();
+			Die();
+			commands.Run("click UI Root/UIRevive/Skip");
+			Seconds(1);
+			Assert.True(IsShown("UIRunSummary"));
+			Assert.False(IsShown("UIRevive"));
+			UserDataMgr udm = GameMgr.GetUDM();
+			int coins = udm.GetInt(PrefsTypes.CurrentCoins);
+			Assert.True(coins > 0);
+			Assert.Equal(coins + "(c)", Commands.FindPath("UI Root/UIRunSummary/RunSummaryWindow/Coins").GetComponent<UILabel>().text);
+			Assert.Equal(udm.GetInt(PrefsTypes.RunPlayerDistance) + "m", Commands.FindPath("UI Root/UIRunSummary/RunSummaryWindow/Distance").GetComponent<UILabel>().text);
+			Assert.True(udm.GetInt(PrefsTypes.RunPlayerDistance) > 20);
+
+			commands.Run("click UI Root/UIRunSummary/RunSummaryWindow/Continue");
+			Seconds(1);
+			Assert.Equal("mainmenu", StateName());
+			Assert.True(IsShown("UIWorldMap"));
+			Assert.False(IsShown("UIHUD"));
+			string saved = File.ReadAllText(prefsPath);
+			Assert.Contains("\nTotalCoins=" + coins + "\n", saved);
+			Assert.Contains("\nPlayCountRun=1\n", saved);
+		}
+
+		[Fact]
+		public void PauseStopsTheRunAndWorldMapLeavesIt()
+		{
+			EnterRun(true);
+			Play();
+			commands.Run("click UI Root/UIHUD/Pause");
+			Seconds(0.5f);
+			Assert.True(IsShown("UIPause"));
+			Assert.Equal(0f, Time.timeScale);
+			float x = Runner().transform.position.x;
+			Seconds(1);
+			Assert.Equal(x, Runner().transform.position.x);
+
+			commands.Run("click UI Root/UIPause/WorldMapButton");
+			Seconds(1);
+			Assert.Equal("mainmenu", StateName());
+			Assert.Equal(1f, Time.timeScale);
+		}
+
+		[Fact]
+		public void RecycledSceneryKeepsItsScale()
+		{
+			EnterRun(true);
+			Play();
+			// Held, Space keeps the runner from dying.
+			commands.Run("key Space down");
+			Seconds(30);
+			foreach (Transform t in GameObject.Find("Buildings").transform)
+			{
+				Assert.InRange(t.localScale.x, 1f, 2f);
+			}
+		}
+
+		/// <summary>
+		/// From the world map to run level 1, the fight tutorial and today's daily reward behind the
+		/// player; with the run tutorial done the loadout comes first, else tap to start.
+		/// </summary>
+		private void EnterRun(bool tutorialDone)
+		{
+			UserDataMgr udm = GameMgr.GetUDM();
+			udm.SetInt(PrefsTypes.RobotFinishedLevel, 0);
+			udm.SetInt(PrefsTypes.TutorialRunDone, tutorialDone ? 1 : 0);
+			DateTime today = DateTime.Today;
+			udm.SetInt(PrefsTypes.DailyRewardStartY, today.Year);
+			udm.SetInt(PrefsTypes.DailyRewardStartM, today.Month);
+			udm.SetInt(PrefsTypes.DailyRewardStartD, today.Day);
+			udm.SetInt(PrefsTypes.DailyRewardCount, 1);
+			StartGame();
+			Assert.True(IsShown("UIWorldMap"));
+			commands.Run("send UI Root/UIWorldMap OnRun 1");
+			Seconds(2);
+		}
+
+		private void Play()
+		{
+			commands.Run("click UI Root/UIRunLoadout/Play");
+			Seconds(0.5f);
+		}
+
+		private void Die()
+		{
+			RunUntil(delegate { return IsShown("UIRevive"); }, 30f);
+			Seconds(0.5f);
+			Assert.True(IsShown("UIRevive"));
+		}
+
+		private static void RunUntil(Func<bool> done, float seconds)
+		{
+			for (int i = 0; i < seconds * 30 && !done(); i++)
+			{
+				Commands.Frames(1);
+			}
+		}
+
+		private static GSRun Run()
+		{
+			return (GSRun)GameMgr.Instance.GetGameStateMgr().GetCurrentState();
+		}
+
+		private static RunnerController Runner()
+		{
+			return Run().GetCurrentRunner();
+		}
+
+		// The nearest living enemy ahead of the runner on that plane.
+		private static Enemy EnemyAhead(string group)
+		{
+			Enemy found = null;
+			float x = Runner().transform.position.x;
+			RunUntil(delegate
+			{
+				foreach (Enemy e in GameObject.Find(group).GetComponentsInChildren<Enemy>())
+				{
+					if (e.transform.position.x > x && (found == null || e.transform.position.x < found.transform.position.x))
+					{
+						found = e;
+					}
+				}
+				return found != null;
+			}, 5f);
+			Assert.NotNull(found);
+			return found;
+		}
+	}
+}
