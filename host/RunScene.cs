@@ -54,8 +54,8 @@ namespace LORVINEX.Host
 
 			EngineHost.BeginPrefab();
 			GameObject magnet = PowerUp("PowerUp_Magnet");
-			GameObject enemy = Enemy("Enemy00", -1f);
-			GameObject enemyAir = Enemy("EnemyAir00", -2f);
+			GameObject enemy = EnemyPrefab("Enemy00", -1f);
+			GameObject enemyAir = EnemyPrefab("EnemyAir00", -2f);
 			GameObject laser = new GameObject("Laser");
 			laser.AddComponent<Projectile>().speed = 15f;
 			laser.AddComponent<Rigidbody2D>().gravityScale = 0f;
@@ -236,7 +236,7 @@ namespace LORVINEX.Host
 		}
 
 		// Shot (its collider's material is "Enemy") or, on the ground, jumped through its JumpTrigger.
-		private static GameObject Enemy(string name, float speed)
+		private static GameObject EnemyPrefab(string name, float speed)
 		{
 			GameObject go = new GameObject(name);
 			go.AddComponent<Enemy>();

@@ -90,15 +90,15 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// From the main menu (its free-load screen closed) to the world map, at player level 4
+		/// From the main menu (its free-load screen closed) to the world map at that player level,
 		/// with the run tutorial done; then a run of level 5 is started.
 		/// </summary>
-		private void RunPastLevel4()
+		private void StartRun(int playerLevel)
 		{
 			UserDataMgr udm = GameMgr.GetUDM();
 			udm.SetInt(PrefsTypes.RobotFinishedLevel, 0);
 			udm.SetInt(PrefsTypes.TutorialRunDone, 1);
-			udm.SetInt("PlayerLevel", 4);
+			udm.SetInt(PrefsTypes.PlayerLevel, playerLevel);
 			DateTime today = DateTime.Today;
 			udm.SetInt(PrefsTypes.DailyRewardStartY, today.Year);
 			udm.SetInt(PrefsTypes.DailyRewardStartM, today.Month);
@@ -118,7 +118,7 @@ namespace Game.Tests
 		{
 			Seconds(10);
 			WaitCalls();
-			RunPastLevel4();
+			StartRun(4);
 			Assert.Equal("run", StateName());
 			Assert.True(IsShown("UIHeartbeatFailed"));
 			Assert.False(IsShown("UIRunLoadout"));
@@ -128,7 +128,7 @@ namespace Game.Tests
 			OpenGate(Globe, true);
 			server.MarkSubscribed(Globe);
 			Tap(Gate + "/Close");
-			RunPastLevel4();
+			StartRun(4);
 			File.Delete(prefsPath + ".2");
 			Assert.False(IsShown("UIHeartbeatFailed"));
 			Assert.True(IsShown("UIRunLoadout"));
@@ -258,20 +258,23 @@ namespace Game.Tests
 		public void MysteryBoxIsGatedBySubscriptionAndShowsTheServersPrize()
 		{
 			OpenGate(Globe, true);
-			// As a run with a box ends.
-			Platform().apiCheckSubscriptionBeforeBox(Globe);
+			Tap(Gate + "/Close");
+			StartRun(0);
+			Tap("UIRunLoadout/Play");
+			GameMgr.GetUDM().SetBool(PrefsTypes.RunGotMysteryBox, true);
+			Until(delegate { return IsShown("UIHeartbeatFailed"); });
 			WaitCalls();
-			Assert.True(IsShown("UIHeartbeatFailed"));
 			Assert.False(IsShown("UIMysteryBox"));
 
+			// Subscribed, the player reconnects and gets the box, with the server's prize.
 			server.MarkSubscribed(Globe);
 			server.AddPrize("PRIZE01");
 			string picture = Path.Combine(Application.persistentDataPath, "prizes", "PRIZE01.png");
 			Directory.CreateDirectory(Path.GetDirectoryName(picture));
 			File.WriteAllBytes(picture, new byte[] { 137, 80, 78, 71 });
-			Platform().apiCheckSubscriptionBeforeBox(Globe);
+			Tap("UIHeartbeatFailed/Reconnect");
+			Until(delegate { return IsShown("UIMysteryBox"); });
 			WaitCalls();
-			Assert.True(IsShown("UIMysteryBox"));
 			Tap("UIMysteryBox/Closed/Box");
 			Seconds(1);
 			File.Delete(picture);
