@@ -133,6 +133,8 @@ namespace LORVINEX.Host
 			sky.transform.parent = mode.transform;
 			sky.SetActive(false);
 			Coins(sky, -4f, 1.5f, 5);
+			// The vehicle's mystery box: taken, the run has got a box.
+			Box(Spawn<ItemCollect>(sky, "ItemVMMysteryBox", -6f, 1.5f), 1f, 1f, 0f, true);
 			GenerateEnemy air = Spawn<GenerateEnemy>(sky, "EnemySpawn", 6f, 1f).GetComponent<GenerateEnemy>();
 			air.spawnAir = true;
 			air.spawnLand = false;

@@ -236,6 +236,8 @@ namespace LORVINEX
             GetUIMgr().HideUI("UIPause");
             GetUIMgr().HideUI("UIHUD");
             GetUIMgr().HideUI("UIRevive");
+            // A tutorial left unfinished ends here, with its screen, as GSRobot's does.
+            GetTutorialMgr().Stop();
 
             RemoveListeners();
 
@@ -649,6 +651,7 @@ namespace LORVINEX
             }
             
             pendingApiUpdate = true;
+            GetUIMgr().HideUI("UIRevive");
             // A mystery box collected this run takes priority over level-up, daily reward and
             // summary.
             if (GameMgr.GetUDM().GetBool("RunGotMysteryBox", false) == true)

@@ -45,7 +45,8 @@ namespace LORVINEX
 		public void OnContinue()
 		{
 			GetNotifyMgr().PostNotify(NotifyType.UnpauseGame, this);
-			TorrobexPlatformMgr.Instance.startHeartbeat (true);
+			if (PlayerPrefs.GetString("LanteviaCallsEnabled") == "true")
+				TorrobexPlatformMgr.Instance.startHeartbeat (true);
 			Hide();
 		}
 		

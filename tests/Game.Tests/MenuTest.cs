@@ -146,6 +146,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void RunQuitFromPauseMidTutorialEndsTheTutorial()
+		{
+			ToWorldMap();
+			commands.Run("send UI Root/UIWorldMap OnRun 0");
+			Seconds(3);
+			commands.Run("tap");
+			WaitFor(delegate() { return IsShown("UITutorial"); });
+			commands.Run("tap");
+			Click("UIHUD/Pause");
+			Assert.Equal(0f, Time.timeScale);
+			Click("UIPause/WorldMapButton");
+			Seconds(1);
+			Assert.Equal("mainmenu", StateName());
+			Assert.Equal(1f, Time.timeScale);
+			Assert.False(IsShown("UITutorial"));
+			Assert.False(GameMgr.Instance.GetTutorialMgr().IsActive());
+		}
+
+		[Fact]
 		public void PausedFightWaitsForContinueAndQuitsToTheMap()
 		{
 			ToSecondFight();

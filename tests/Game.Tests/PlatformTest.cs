@@ -69,7 +69,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Boots to the main menu (past the free-load screen) and opens the gate with a
+		/// Boots to the main menu and opens the gate (as the world map does) with a
 		/// registered number, verified when asked.
 		/// </summary>
 		private void OpenGate(string number, bool verify)

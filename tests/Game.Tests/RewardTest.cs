@@ -34,6 +34,60 @@ namespace Game.Tests
 			Seconds(1);
 		}
 
+		/// <summary>
+		/// A run that took the vehicle's mystery box and completed level 0's goals (one run and 95
+		/// coins were counted before): box, level-up, daily reward and summary, one after another.
+		/// </summary>
+		[Fact]
+		public void EndOfRunShowsBoxThenLevelUpThenDailyRewardThenSummary()
+		{
+			Seconds(10);
+			Udm().SetInt("RobotFinishedLevel", 0);
+			Udm().SetInt("TutorialRunDone", 1);
+			Udm().SetInt("_Goal00Runs.Track.RunPlayCountUpdate", 1);
+			Udm().SetInt("_Goal00Coins.Track.CoinEarned", 95);
+			Assert.True(commands.Click("UI Root/UIMainMenu/StartGroup/Start"));
+			Seconds(1);
+			commands.Run("send UI Root/UIWorldMap OnRun 1");
+			Seconds(2);
+			Assert.True(commands.Click("UI Root/UIRunLoadout/Play"));
+			Seconds(0.5f);
+			commands.Run("key V");
+			for (int i = 0; i < 40 * 30 && !IsShown("UIRevive"); i++)
+			{
+				Commands.Frames(1);
+			}
+			Seconds(0.5f);
+			Assert.True(Udm().GetBool("RunGotMysteryBox", false));
+			Assert.True(commands.Click("UI Root/UIRevive/Skip"));
+			Seconds(1);
+			Assert.True(IsShown("UIMysteryBox"));
+			Assert.False(IsShown("UIRevive"));
+
+			Assert.True(commands.Click("UI Root/UIMysteryBox/Closed/Box"));
+			Seconds(1.5f);
+			commands.Run("tap");
+			Seconds(1);
+			Assert.True(IsShown("UILevelUp"));
+			Assert.False(IsShown("UIMysteryBox"));
+			Assert.Equal(1, Udm().GetInt("PlayerLevel", 0));
+
+			commands.Run("tap");
+			Seconds(1);
+			Assert.True(IsShown("UIDailyReward"));
+			Assert.False(IsShown("UILevelUp"));
+			commands.Run("tap");
+			Seconds(1);
+			Assert.True(IsShown("UIRunSummary"));
+			Assert.False(IsShown("UIDailyReward"));
+			Assert.False(IsShown("UIRevive"));
+			Assert.False(GameMgr.Instance.GetDailyReward().Exists());
+
+			Assert.True(commands.Click("UI Root/UIRunSummary/RunSummaryWindow/Continue"));
+			Seconds(1);
+			Assert.Equal("mainmenu", StateName());
+		}
+
 		[Fact]
 		public void CoinStoreConvertsGemsAndRefusesWhenShort()
 		{
@@ -79,17 +133,45 @@ namespace Game.Tests
 			Assert.Null(Commands.FindPath("UI Root/UIStoreChar/TabChar"));
 		}
 
+		/// <summary>
+		/// A level-1 player wins fight 1 for the first time: back on the world map the rating prompt
+		/// shows, and the win completed level 1's fight goal.
+		/// </summary>
 		[Fact]
-		public void RatingPromptShowsOnWorldMapOnceAfterAFightWasWon()
+		public void FightWonCountsForGoalsAndShowsRatingPromptOnWorldMap()
 		{
 			Seconds(10);
 			Udm().SetInt("RobotFinishedLevel", 0);
-			UserDataMgr.RateShowOnWM();
+			Udm().SetInt("PlayerLevel", 1);
+			GSRobot.GetDataRobotMode().GetAttack("Punch").SetOwnedByPlayer(true);
+			GSRobot.GetDataRobotMode().GetAttack("Rocket").SetOwnedByPlayer(true);
 			Assert.True(commands.Click("UI Root/UIMainMenu/StartGroup/Start"));
 			Seconds(1);
-			Assert.True(IsShown("UIWorldMap"));
-			Assert.True(IsShown("UIRatingPrompt1"));
+			Assert.False(IsShown("UIRatingPrompt1"));
+			commands.Run("send UI Root/UIWorldMap OnFight 1");
+			Seconds(1);
+			Assert.True(commands.Click("UI Root/UIKaijuSelect/Fight"));
+			Seconds(3);
+			Assert.True(commands.Click("UI Root/UIRobotTitleCard/Continue"));
+			Seconds(1);
+			commands.Click("UI Root/UIRobotLoadout/Equip");
+			commands.Click("UI Root/UIRobotLoadout/Cards/Rocket");
+			commands.Click("UI Root/UIRobotLoadout/Equip");
+			Seconds(0.1f);
+			Assert.True(commands.Click("UI Root/UIRobotLoadout/Play"));
+			for (int i = 0; i < 600 && !IsShown("UIRobotSummary"); i++)
+			{
+				commands.Click("UI Root/UIHUDRobot/Attack1");
+				commands.Click("UI Root/UIHUDRobot/Attack2");
+				Seconds(0.2f);
+			}
+			Seconds(0.5f);
+			Assert.True(commands.Click("UI Root/UIRobotSummary/Continue"));
+			Seconds(1);
 
+			Assert.Equal("mainmenu", StateName());
+			Assert.True(IsShown("UIRatingPrompt1"));
+			Assert.Equal((int)AchievementState.Completed, Udm().GetInt("_Goal01Fight.State", 0));
 			Assert.True(commands.Click("UI Root/UIRatingPrompt1/Feedback"));
 			Seconds(1);
 			Assert.False(IsShown("UIRatingPrompt1"));
@@ -192,7 +274,10 @@ namespace Game.Tests
 			Assert.Equal("200(c)", Text("UIDailyReward/Reward"));
 			Assert.NotNull(Commands.FindPath("UI Root/UIDailyReward/Day2/Complete"));
 			Assert.NotNull(Commands.FindPath("UI Root/UIDailyReward/Day3/Incomplete"));
-			daily.Given();
+			commands.Run("tap");
+			Seconds(1);
+			Assert.False(IsShown("UIDailyReward"));
+			Assert.Equal(200, Udm().GetInt("TotalCoins", 0));
 			Assert.False(daily.Exists());
 			Assert.Equal(2, Udm().GetInt("DailyRewardCount", 0));
 
