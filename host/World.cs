@@ -27,9 +27,12 @@ namespace LORVINEX.Host
 			TorrobexPlatformMgr platform = goPlatform.AddComponent<TorrobexPlatformMgr>();
 			platform.getPromoCode = serverUrl != null;
 
+			// Its inspector field is set before its Awake, where UserDataMgr reads the starting values.
 			GameObject goGame = new GameObject("GameMgr");
+			goGame.SetActive(false);
 			GameMgr game = goGame.AddComponent<GameMgr>();
 			game.dataConstants = Resources.Load<DataConstants>("DataConstants");
+			goGame.SetActive(true);
 			RunScene.Register(game);
 			RobotScene.Register(game);
 			PlatformScreens.Connect(platform, serverUrl);

@@ -174,9 +174,9 @@ namespace Game.Tests
 			Assert.Equal("mainmenu", StateName());
 			Assert.True(IsShown("UIWorldMap"));
 			Assert.False(IsShown("UIHUD"));
-			string saved = File.ReadAllText(prefsPath);
-			Assert.Contains("\nTotalCoins=" + coins + "\n", saved);
-			Assert.Contains("\nPlayCountRun=1\n", saved);
+			string[] saved = File.ReadAllLines(prefsPath);
+			Assert.Contains("TotalCoins=" + coins, saved);
+			Assert.Contains("PlayCountRun=1", saved);
 		}
 
 		[Fact]
