@@ -13,7 +13,8 @@ namespace LORVINEX
 		public UILabel labelResult;
 
 		// By TorrobexPlatformMgr.FreeCodeResult.
-		private static string[] resultTexts = { "", "Invalid Code", "Free load delivered!", "Gems delivered!", "Already claimed" };
+		private static string[] resultTexts = { StringConstants.StringUIFreeLoadNoText, StringConstants.StringUIFreeLoadCodeIncorrect,
+			StringConstants.StringUIFreeLoadGiftDelivered1, StringConstants.StringUIFreeLoadGemsReceived1, StringConstants.StringUIFreeLoadGiftClaimed1 };
 
 		public override void Show(Hashtable param)
 		{

@@ -197,6 +197,11 @@ namespace Game.Tests
 			Assert.Equal("subscribed", PlayerPrefs.GetString("LanteviaSubscribedState"));
 		}
 
+		private static string FreeLoadResult()
+		{
+			return Commands.FindPath("UI Root/UIFreeLoadVerification_Lantevia/Result").GetComponent<UILabel>().text;
+		}
+
 		[Fact]
 		public void FreeLoadCodeAtTheMainMenuIsClaimedOnceThenStartIsEnabled()
 		{
@@ -209,11 +214,16 @@ namespace Game.Tests
 
 			Tap("UIFreeLoadVerification_Lantevia/Check");
 			WaitCalls();
-			Assert.Equal("Free load delivered!", Commands.FindPath("UI Root/UIFreeLoadVerification_Lantevia/Result").GetComponent<UILabel>().text);
+			Assert.Equal(StringConstants.StringUIFreeLoadNoText, FreeLoadResult());
+			Assert.Equal("false", PlayerPrefs.GetString("FreeLoadClaimed", "false"));
+			server.MarkTexted(code);
+			Tap("UIFreeLoadVerification_Lantevia/Check");
+			WaitCalls();
+			Assert.Equal(StringConstants.StringUIFreeLoadGiftDelivered1, FreeLoadResult());
 			Assert.Equal("true", PlayerPrefs.GetString("FreeLoadClaimed", "false"));
 			Tap("UIFreeLoadVerification_Lantevia/Check");
 			WaitCalls();
-			Assert.Equal("Already claimed", Commands.FindPath("UI Root/UIFreeLoadVerification_Lantevia/Result").GetComponent<UILabel>().text);
+			Assert.Equal(StringConstants.StringUIFreeLoadGiftClaimed1, FreeLoadResult());
 
 			Tap("UIFreeLoadVerification_Lantevia/Close");
 			Seconds(1);
