@@ -90,6 +90,11 @@ namespace LORVINEX.Host
 			platform.mysteryboxWindow = Get<UIMysteryBox>(ui, "UIMysteryBox");
 
 			PlayerPrefs.SetString("LanteviaCallsEnabled", serverUrl != null ? "true" : "false");
+			// The carrier and promo services' fixed addresses go to the server; offline to none.
+			string server = serverUrl != null ? serverUrl : string.Empty;
+			platform.telcoChkApiUrl = platform.telcoChkApiUrl.Replace("http://203.0.113.10", server);
+			platform.primaryApiUrl = platform.primaryApiUrl.Replace("http://203.0.113.10", server);
+			platform.redeemApiUrl = platform.redeemApiUrl.Replace("http://203.0.113.20", server);
 			if (serverUrl == null)
 			{
 				return;
@@ -100,10 +105,6 @@ namespace LORVINEX.Host
 			platform.username = "game";
 			platform.password = "game-password";
 			platform.heartbeatFrequencyInSeconds = 30;
-			platform.telcoChkApiUrl = platform.telcoChkApiUrl.Replace("http://203.0.113.10", serverUrl);
-			platform.primaryApiUrl = platform.primaryApiUrl.Replace("http://203.0.113.10", serverUrl);
-			platform.redeemApiUrl = platform.redeemApiUrl.Replace("http://203.0.113.20", serverUrl);
-			platform.ipLookupUrl = serverUrl + "/json";
 		}
 
 		private static T Get<T>(Transform ui, string path) where T : Component

@@ -236,7 +236,7 @@ namespace LORVINEX
             GetUIMgr().HideUI("UIPause");
             GetUIMgr().HideUI("UIHUD");
             GetUIMgr().HideUI("UIRevive");
-            // A tutorial left unfinished ends here, with its screen, as GSRobot's does.
+            // A tutorial left unfinished ends here, with its screen.
             GetTutorialMgr().Stop();
 
             RemoveListeners();

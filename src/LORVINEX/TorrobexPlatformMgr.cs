@@ -717,8 +717,6 @@ namespace LORVINEX
 			heartbeatButtonText.text = "Quit Game";
 		}
 
-		public string ipLookupUrl = "http://ipinfo.io/json";
-
 		public void lookupUserIP()
 		{
 			StartCoroutine("ipLookupCoroutine");
@@ -726,7 +724,7 @@ namespace LORVINEX
 
 		IEnumerator ipLookupCoroutine()
 		{
-			apiRequest = new HTTP.Request("GET", ipLookupUrl);
+			apiRequest = new HTTP.Request("GET", "http://ipinfo.io/json");
 			hasPendingRequest = true;
 			apiRequest.Send();
 

@@ -6,17 +6,6 @@ namespace UnityEngine
 {
 	public static class Application
 	{
-		// Only read under UNITY_5_3_OR_NEWER: this copy is a genuine build.
-		public static bool genuine
-		{
-			get { return true; }
-		}
-
-		public static bool genuineCheckAvailable
-		{
-			get { return true; }
-		}
-
 		// The app's storage: a folder beside the prefs file.
 		public static string persistentDataPath
 		{
