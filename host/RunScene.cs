@@ -70,6 +70,11 @@ namespace LORVINEX.Host
 			Spawn<GeneratePowerUp>(section1, "PowerUpSpawn", -7f, 0.5f).tag = "GenPowerUp";
 			Spawn<GenerateEnemy>(section1, "EnemySpawn", 7f, 0f);
 			Coins(section1, 5f, 3f, 3);
+			// The third, from player level 1: the vehicle, which takes the runner to the sky.
+			GameObject section2 = Section("Section02", RunnerPlane.Ground);
+			section2.GetComponent<DataSection>().playerLevel = 1;
+			Coins(section2, -6f, 0.5f, 4);
+			Box(Spawn<ItemCollect>(section2, "ItemVehicle", 2f, 0.5f), 1f, 1f, 0f, true);
 
 			GameObject theme = new GameObject("ThemeCity00");
 			GenerateRandomObjects scenery = Make.Child<GenerateRandomObjects>(theme, "Buildings");
@@ -99,6 +104,7 @@ namespace LORVINEX.Host
 			EngineHost.RegisterPrefab("Run/Themes/ThemeCity00", theme);
 			EngineHost.RegisterPrefab("Run/Sections/Section00", section0);
 			EngineHost.RegisterPrefab("Run/Sections/Section01", section1);
+			EngineHost.RegisterPrefab("Run/Sections/Section02", section2);
 			EngineHost.RegisterPrefab("Run/Runners/RunnerRedStar", ground);
 			EngineHost.RegisterPrefab("Run/Runners/RunnerJet", jet.gameObject);
 

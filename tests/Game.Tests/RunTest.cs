@@ -100,6 +100,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheVehicleItemTakesTheRunnerToTheSky()
+		{
+			EnterRun(true);
+			Play();
+			// The level-1 section with the vehicle, placed as the generator does where its item meets the runner.
+			GameObject section = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Run/Sections/Section02"));
+			section.transform.position = Runner().transform.position - new Vector3(2f, 0.5f, 0f);
+			section.SetActive(true);
+			Commands.Frames(2);
+			Assert.Equal(RunnerPlane.Sky, Runner().GetRunnerPlane());
+			Assert.Null(Commands.FindPath("ItemVehicle"));
+		}
+
+		[Fact]
 		public void VehicleShootsThenItsDeathReturnsToTheGround()
 		{
 			EnterRun(true);
