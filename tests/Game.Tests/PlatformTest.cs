@@ -158,7 +158,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void CarrierSubscriptionIsRefusedUntilTheNumberIsSubscribed()
+		public void CarrierSubscriptionIsRefusedUntilTheNumberIsSubscribedWithLoad()
 		{
 			OpenGate(Globe, true);
 			Tap(Gate + "/Subscribe");
@@ -171,9 +171,17 @@ namespace Game.Tests
 			Assert.Equal(1, GameMgr.GetUDM().GetInt("LanteviaRegGateHit", 0));
 
 			server.MarkSubscribed(Globe);
+			server.MarkInsufficientLoad(Globe, true);
+			Tap(Gate + "/Subscribe");
+			WaitCalls();
+			Assert.True(IsShown("UIInsufficientLoad"));
+			Assert.Equal("verified", PlayerPrefs.GetString("LanteviaSubscribedState"));
+
+			server.MarkInsufficientLoad(Globe, false);
 			Tap(Gate + "/Subscribe");
 			WaitCalls();
 			Assert.False(IsShown(Gate));
+			Assert.False(IsShown("UIInsufficientLoad"));
 			Assert.Equal("subscribed", PlayerPrefs.GetString("LanteviaSubscribedState"));
 			Assert.Equal(0, GameMgr.GetUDM().GetInt("LanteviaRegGateHit", 1));
 		}
