@@ -56,5 +56,29 @@ namespace LORVINEX.Host
 			}
 			return button;
 		}
+
+		/// <summary>
+		/// A box collider, width by height, its middle centerY above the object.
+		/// </summary>
+		public static BoxCollider2D Box(GameObject go, float width, float height, float centerY, bool trigger)
+		{
+			BoxCollider2D box = go.AddComponent<BoxCollider2D>();
+			box.size = new Vector2(width, height);
+			box.center = new Vector2(0f, centerY);
+			box.isTrigger = trigger;
+			return box;
+		}
+
+		/// <summary>
+		/// An animator controller's exit: state goes on to next after time seconds.
+		/// </summary>
+		public static Animator.StateExit Exit(string state, string next, float time)
+		{
+			Animator.StateExit exit = new Animator.StateExit();
+			exit.state = state;
+			exit.next = next;
+			exit.time = time;
+			return exit;
+		}
 	}
 }

@@ -150,7 +150,7 @@ namespace LORVINEX.Host
 			GameObject go = new GameObject(name);
 			go.AddComponent<Hitpoints>();
 			Animator animator = go.AddComponent<Animator>();
-			animator.exits = new Animator.StateExit[] { Exit("Hurt", "Idle", 0.5f), Exit("Death", "Dead", 1f), Exit("Win", "Idle", 1.5f) };
+			animator.exits = new Animator.StateExit[] { Make.Exit("Hurt", "Idle", 0.5f), Make.Exit("Death", "Dead", 1f), Make.Exit("Win", "Idle", 1.5f) };
 			go.AddComponent<AnimatorHelper>();
 			Make.Child(go, "Parts");
 			Make.Child(go, "Explosion").SetActive(false);
@@ -160,15 +160,6 @@ namespace LORVINEX.Host
 				Make.Child(targets, "Target" + i);
 			}
 			return go;
-		}
-
-		private static Animator.StateExit Exit(string state, string next, float time)
-		{
-			Animator.StateExit exit = new Animator.StateExit();
-			exit.state = state;
-			exit.next = next;
-			exit.time = time;
-			return exit;
 		}
 
 		// The fight's HUD: names, attack banners, floating texts, pause, and one cooldown button

@@ -59,7 +59,7 @@ namespace LORVINEX.Host
 			GameObject laser = new GameObject("Laser");
 			laser.AddComponent<Projectile>().speed = 15f;
 			laser.AddComponent<Rigidbody2D>().gravityScale = 0f;
-			Box(laser, 0.5f, 0.2f, 0f, true);
+			Make.Box(laser, 0.5f, 0.2f, 0f, true);
 
 			// The first section: coins, and an enemy when the difficulty asks for one.
 			GameObject section0 = Section("Section00", RunnerPlane.Ground);
@@ -74,7 +74,7 @@ namespace LORVINEX.Host
 			GameObject section2 = Section("Section02", RunnerPlane.Ground);
 			section2.GetComponent<DataSection>().playerLevel = 1;
 			Coins(section2, -6f, 0.5f, 4);
-			Box(Spawn<ItemCollect>(section2, "ItemVehicle", 2f, 0.5f), 1f, 1f, 0f, true);
+			Make.Box(Spawn<ItemCollect>(section2, "ItemVehicle", 2f, 0.5f), 1f, 1f, 0f, true);
 
 			GameObject theme = new GameObject("ThemeCity00");
 			GenerateRandomObjects scenery = Make.Child<GenerateRandomObjects>(theme, "Buildings");
@@ -90,7 +90,7 @@ namespace LORVINEX.Host
 			GameObject ground = Runner<RunnerGround>("RunnerRedStar", 0f).gameObject;
 			PowerUpController magnetOn = Make.Child<PowerUpController>(ground, "Magnet");
 			magnetOn.gameObject.tag = "Player";
-			Box(magnetOn.gameObject, 10f, 8f, 0.5f, true).enabled = false;
+			Make.Box(magnetOn.gameObject, 10f, 8f, 0.5f, true).enabled = false;
 			RunnerVehicle jet = Runner<RunnerVehicle>("RunnerJet", 11f);
 			jet.rigidbody2D.gravityScale = 0.3f;
 			jet.jumpSpeed = 4f;
@@ -140,7 +140,7 @@ namespace LORVINEX.Host
 			sky.SetActive(false);
 			Coins(sky, -4f, 1.5f, 5);
 			// The vehicle's mystery box: taken, the run has got a box.
-			Box(Spawn<ItemCollect>(sky, "ItemVMMysteryBox", -6f, 1.5f), 1f, 1f, 0f, true);
+			Make.Box(Spawn<ItemCollect>(sky, "ItemVMMysteryBox", -6f, 1.5f), 1f, 1f, 0f, true);
 			GenerateEnemy air = Spawn<GenerateEnemy>(sky, "EnemySpawn", 6f, 1f).GetComponent<GenerateEnemy>();
 			air.spawnAir = true;
 			air.spawnLand = false;
@@ -205,12 +205,12 @@ namespace LORVINEX.Host
 			GameObject go = new GameObject(name);
 			go.tag = "Section";
 			go.AddComponent<DataSection>().plane = plane;
-			Box(go, 20f, 10f, 4f, true);
+			Make.Box(go, 20f, 10f, 4f, true);
 			if (plane == RunnerPlane.Ground)
 			{
 				GameObject ground = Make.Child(go, "Ground");
 				ground.tag = "Ground";
-				Box(ground, 20f, 1f, -0.5f, false);
+				Make.Box(ground, 20f, 1f, -0.5f, false);
 			}
 			return go;
 		}
@@ -222,7 +222,7 @@ namespace LORVINEX.Host
 			{
 				GameObject coin = Make.Child<CoinCollect>(group, "Coin" + i).gameObject;
 				coin.transform.localPosition = new Vector3(x + 2f * i, y, 0f);
-				Box(coin, 0.5f, 0.5f, 0f, true);
+				Make.Box(coin, 0.5f, 0.5f, 0f, true);
 			}
 		}
 
@@ -238,8 +238,8 @@ namespace LORVINEX.Host
 		{
 			GameObject go = new GameObject(name);
 			go.AddComponent<PowerUpCollect>();
-			Box(go, 0.8f, 0.8f, 0f, true);
-			go.AddComponent<Animator>().exits = new Animator.StateExit[] { Exit("Get", "Collect", 0.3f) };
+			Make.Box(go, 0.8f, 0.8f, 0f, true);
+			go.AddComponent<Animator>().exits = new Animator.StateExit[] { Make.Exit("Get", "Collect", 0.3f) };
 			return go;
 		}
 
@@ -251,11 +251,11 @@ namespace LORVINEX.Host
 			go.AddComponent<EnemyMovement>().speed = speed;
 			PhysicsMaterial2D material = new PhysicsMaterial2D();
 			material.name = "Enemy";
-			Box(go, 1f, 1f, 0.5f, false).sharedMaterial = material;
+			Make.Box(go, 1f, 1f, 0.5f, false).sharedMaterial = material;
 			GameObject sprite = Make.Child<Animator>(go, "Sprite").gameObject;
-			sprite.GetComponent<Animator>().exits = new Animator.StateExit[] { Exit("Death", "Dead", 0.5f) };
+			sprite.GetComponent<Animator>().exits = new Animator.StateExit[] { Make.Exit("Death", "Dead", 0.5f) };
 			sprite.AddComponent<Renderer>();
-			Box(Make.Child(go, "JumpTrigger"), 1.2f, 1.5f, 1.75f, true);
+			Make.Box(Make.Child(go, "JumpTrigger"), 1.2f, 1.5f, 1.75f, true);
 			return go;
 		}
 
@@ -278,28 +278,10 @@ namespace LORVINEX.Host
 			go.transform.position = new Vector3(0f, y, 0f);
 			T runner = go.AddComponent<T>();
 			go.AddComponent<Rigidbody2D>();
-			Box(go, 0.8f, 1f, 0.5f, false);
+			Make.Box(go, 0.8f, 1f, 0.5f, false);
 			GameObject sprite = Make.Child<Animator>(go, "PlayerSprite").gameObject;
 			sprite.AddComponent<AnimatorHelper>();
 			return runner;
-		}
-
-		private static BoxCollider2D Box(GameObject go, float width, float height, float centerY, bool trigger)
-		{
-			BoxCollider2D box = go.AddComponent<BoxCollider2D>();
-			box.size = new Vector2(width, height);
-			box.center = new Vector2(0f, centerY);
-			box.isTrigger = trigger;
-			return box;
-		}
-
-		private static Animator.StateExit Exit(string state, string next, float time)
-		{
-			Animator.StateExit exit = new Animator.StateExit();
-			exit.state = state;
-			exit.next = next;
-			exit.time = time;
-			return exit;
 		}
 
 		private static void PrefsLabel(GameObject parent, string name, string prefName, string postfix)

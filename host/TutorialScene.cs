@@ -42,11 +42,11 @@ namespace LORVINEX.Host
 			// 20 wide like the run's sections, on its own ground.
 			GameObject section = Make.Child(mode, "SectionTutorial00");
 			section.tag = "Section";
-			Box(section, 20f, 10f, 4f, true);
+			Make.Box(section, 20f, 10f, 4f, true);
 			section.AddComponent<SectionTutorialText>().text = "Tutorial/Run_Section";
 			GameObject ground = Make.Child(section, "Ground");
 			ground.tag = "Ground";
-			Box(ground, 20f, 1f, -0.5f, false);
+			Make.Box(ground, 20f, 1f, -0.5f, false);
 			Trigger<TutorialTrigger>(section, "TutorialStart", -4f).tutorialName = holder.name;
 			Trigger<TutorialTrigger>(section, "TutorialNext", 2f);
 			SetPrefsTrigger end = Trigger<SetPrefsTrigger>(section, "TutorialEnd", 8f);
@@ -76,16 +76,8 @@ namespace LORVINEX.Host
 		{
 			T trigger = Make.Child<T>(section, name);
 			trigger.transform.localPosition = new Vector3(x, 0f, 0f);
-			Box(trigger.gameObject, 1f, 4f, 2f, true);
+			Make.Box(trigger.gameObject, 1f, 4f, 2f, true);
 			return trigger;
-		}
-
-		private static void Box(GameObject go, float width, float height, float centerY, bool trigger)
-		{
-			BoxCollider2D box = go.AddComponent<BoxCollider2D>();
-			box.size = new Vector2(width, height);
-			box.center = new Vector2(0f, centerY);
-			box.isTrigger = trigger;
 		}
 
 		/// <summary>
