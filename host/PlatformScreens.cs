@@ -67,9 +67,8 @@ namespace LORVINEX.Host
 		}
 
 		/// <summary>
-		/// Wires the platform's fields to the screens. With a server (its URL without trailing
-		/// slash), the platform calls are switched on and every address points at it; without one
-		/// they are switched off and the game makes no call.
+		/// Wires the platform's fields to the screens. The game runs as its platform build, every
+		/// address pointing at the server (its URL without trailing slash).
 		/// </summary>
 		public static void Connect(TorrobexPlatformMgr platform, string serverUrl)
 		{
@@ -89,22 +88,18 @@ namespace LORVINEX.Host
 			platform.worldMapWindow = Get<UIWorldMap>(ui, "UIWorldMap");
 			platform.mysteryboxWindow = Get<UIMysteryBox>(ui, "UIMysteryBox");
 
-			PlayerPrefs.SetString("LanteviaCallsEnabled", serverUrl != null ? "true" : "false");
-			// The carrier and promo services' fixed addresses go to the server; offline to none.
-			string server = serverUrl != null ? serverUrl : string.Empty;
-			platform.telcoChkApiUrl = platform.telcoChkApiUrl.Replace("http://203.0.113.10", server);
-			platform.primaryApiUrl = platform.primaryApiUrl.Replace("http://203.0.113.10", server);
-			platform.redeemApiUrl = platform.redeemApiUrl.Replace("http://203.0.113.20", server);
-			if (serverUrl == null)
-			{
-				return;
-			}
+			PlayerPrefs.SetString("LanteviaCallsEnabled", "true");
+			// The carrier and promo services' fixed addresses go to the server.
+			platform.telcoChkApiUrl = platform.telcoChkApiUrl.Replace("http://203.0.113.10", serverUrl);
+			platform.primaryApiUrl = platform.primaryApiUrl.Replace("http://203.0.113.10", serverUrl);
+			platform.redeemApiUrl = platform.redeemApiUrl.Replace("http://203.0.113.20", serverUrl);
 			platform.torrobexURL = serverUrl;
 			platform.client_id = "game-client";
 			platform.client_secret = "game-secret";
 			platform.username = "game";
 			platform.password = "game-password";
 			platform.heartbeatFrequencyInSeconds = 30;
+			platform.secondsBeforeTimeout = 60;
 		}
 
 		private static T Get<T>(Transform ui, string path) where T : Component

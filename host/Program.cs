@@ -10,7 +10,7 @@ namespace LORVINEX.Host
 		public static int Main(string[] args)
 		{
 			string prefs = "playerprefs.txt";
-			string server = null;
+			string server = "http://127.0.0.1:8089";
 			for (int i = 0; i + 1 < args.Length; i++)
 			{
 				if (args[i] == "--prefs")

@@ -7,8 +7,8 @@ namespace LORVINEX.Host
 	public static class World
 	{
 		/// <summary>
-		/// An empty world with saved data from prefsPath, then the game's scene. serverUrl (may be
-		/// null: offline) is the platform server.
+		/// An empty world with saved data from prefsPath, then the game's scene. serverUrl is the
+		/// platform server.
 		/// </summary>
 		public static void Build(string prefsPath, string serverUrl)
 		{
@@ -25,7 +25,7 @@ namespace LORVINEX.Host
 
 			GameObject goPlatform = new GameObject("TorrobexPlatformMgr");
 			TorrobexPlatformMgr platform = goPlatform.AddComponent<TorrobexPlatformMgr>();
-			platform.getPromoCode = serverUrl != null;
+			platform.getPromoCode = true;
 
 			// Its inspector field is set before its Awake, where UserDataMgr reads the starting values.
 			GameObject goGame = new GameObject("GameMgr");

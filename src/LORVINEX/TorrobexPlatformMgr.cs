@@ -1048,6 +1048,8 @@ namespace LORVINEX
 					{
 						needsToRestart = true;
 						Debug.LogError("Unauthorized Session");
+						GameMgr.GetUDM().SetInt("AccessTokenState", (int)AccessTokenState.AccessTokenInvalid);
+						sessionIdRetrieved = false;
 						reconnectOnPress = true;
 						connectionErrorState = ConnectionErrorState.UnauthorizedSession;
 						GameMgr.Instance.GetUIMgr().ShowUI("UIHeartbeatFailed");
@@ -1337,6 +1339,7 @@ namespace LORVINEX
 				torrobexConsole.Log("Session_id: " + sessionId);
 				
 				sessionIdRetrieved = true;
+				RetrieveAssets();
 			}
 		}
 
@@ -1355,6 +1358,7 @@ namespace LORVINEX
 				GameMgr.GetUDM().SetInt("AccessTokenState", (int)AccessTokenState.AccessTokenValid);
 				
 				accessTokenRetrieved = true;
+				needsToRestart = false;
 				torrobexConsole.Log("Access Token Saved");
 				
 			}
@@ -1451,6 +1455,14 @@ namespace LORVINEX
 		public void RetrieveAssets()
 		{
 			StartCoroutine("RetrieveAssetsCoroutine");
+		}
+
+		IEnumerator RetrieveAssetsCoroutine()
+		{
+			foreach (InfoPrize info in Resources.Load<DataPrize>("Prizes").infos)
+			{
+				yield return StartCoroutine(DownloadIcon(info.icon));
+			}
 		}
 
 		IEnumerator DownloadIcon(string path)
@@ -1554,6 +1566,7 @@ namespace LORVINEX
 			string currentUserMIN = gdm.GetString("UserMIN", string.Empty);
 
 			UISummaryBeingShown = true;
+			apiUpdateUserAfterRun(currentUserMIN);
 		}
 
 		private void RunCheckCallback(HTTP.Request request)
@@ -1671,6 +1684,11 @@ namespace LORVINEX
 			{
 				CheckInternetStatus();
 			}
+
+			if(startCountingTimeout)
+			{
+				checkSessionTimeout();
+			}
 		}
 
 		void checkSessionTimeout()
@@ -1678,7 +1696,7 @@ namespace LORVINEX
 			DateTime timeNow = DateTime.Now;
 			bool timeOut = false;
 			
-			if((timeNow-timeSinceLastApiCall).Seconds > secondsBeforeTimeout)
+			if((timeNow-timeSinceLastApiCall).TotalSeconds > secondsBeforeTimeout)
 			{
 				timeOut = true;
 			}

@@ -538,16 +538,6 @@ namespace LORVINEX
 			return info.name;
 		}
 
-		public string GetPrizeUrl(string code)
-		{
-			InfoPrize info = DataPrize.GetByCode(code);
-			if (info == null)
-			{
-				return string.Empty;
-			}
-			return info.icon;
-		}
-
 		private void SetStartingValues()
 		{
 			DataConstants dc = GetDataConstants();

@@ -7,8 +7,8 @@ namespace PlatformServer
 	public static class Program
 	{
 		/// <summary>
-		/// --port N (default 8089); --promo CODE and --prize CODE (repeatable) issue promo codes
-		/// and stock real prizes.
+		/// --port N (default 8089); --prize CODE (repeatable, a code of the game's prize data)
+		/// stocks a real prize.
 		/// </summary>
 		public static int Main(string[] args)
 		{
@@ -19,10 +19,6 @@ namespace PlatformServer
 				if (args[i] == "--port")
 				{
 					port = int.Parse(args[++i]);
-				}
-				else if (args[i] == "--promo")
-				{
-					server.AddPromoCode(args[++i]);
 				}
 				else if (args[i] == "--prize")
 				{

@@ -26,6 +26,10 @@ namespace Game.Tests
 			Assert.True(IsShown("UIMainMenu"));
 			Assert.False(IsShown("UILoading"));
 			Assert.Null(Commands.FindPath("UI Root/UISplash"));
+			// The platform build's free-load screen holds Start back until it is closed.
+			Until(delegate { return IsShown("UIFreeLoadVerification_Lantevia"); });
+			Assert.Null(Commands.FindPath("UI Root/UIMainMenu/StartGroup/Start"));
+			Assert.True(commands.Click("UI Root/UIFreeLoadVerification_Lantevia/Close"));
 			Assert.True(Commands.FindPath("UI Root/UIMainMenu/StartGroup/Start").GetComponent<UIButton>().isEnabled);
 		}
 	}

@@ -1,8 +1,12 @@
-// The base of every test: a new world from empty saved data, driven by frames as the host does.
+// The base of every test: a new world from empty saved data, against the platform stand-in, driven by
+// frames as the host does.
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using LORVINEX;
 using LORVINEX.Host;
+using PlatformServer;
 using UnityEngine;
 using Xunit;
 
@@ -12,13 +16,15 @@ namespace Game.Tests
 {
 	public abstract class GameTest : IDisposable
 	{
+		private static Server shared;
+
 		protected readonly string prefsPath;
 		protected readonly Commands commands;
 
 		protected GameTest()
 		{
 			prefsPath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
-			World.Build(prefsPath, null);
+			World.Build(prefsPath, SharedServer().GetUrl());
 			commands = new Commands(TextWriter.Null);
 		}
 
@@ -27,9 +33,48 @@ namespace Game.Tests
 			File.Delete(prefsPath);
 		}
 
+		/// <summary>
+		/// The stand-in that the tests of one class share, started on a free loopback port.
+		/// </summary>
+		protected static Server SharedServer()
+		{
+			if (shared == null)
+			{
+				shared = NewServer(0);
+			}
+			return shared;
+		}
+
+		protected static Server NewServer(int port)
+		{
+			Server server = new Server(Server.GameClientId, Server.GameClientSecret, Server.GameUsername, Server.GamePassword);
+			server.log = TextWriter.Null;
+			server.Start(port);
+			return server;
+		}
+
 		protected static void Seconds(float seconds)
 		{
 			Commands.Frames((int)Math.Round(seconds * 30f));
+		}
+
+		// Lets frames pass until cond holds (at most 20 s of real time).
+		protected static void Until(Func<bool> cond)
+		{
+			Stopwatch watch = Stopwatch.StartNew();
+			while (!cond() && watch.Elapsed.TotalSeconds < 20)
+			{
+				Commands.Frames(1);
+				Thread.Sleep(1);
+			}
+			Assert.True(cond());
+		}
+
+		// Lets the platform's pending calls end.
+		protected static void WaitCalls()
+		{
+			Until(delegate { return !TorrobexPlatformMgr.Instance.hasPendingRequests(); });
+			Seconds(0.5f);
 		}
 
 		protected static bool IsShown(string screen)
@@ -44,13 +89,58 @@ namespace Game.Tests
 		}
 
 		/// <summary>
+		/// Boots to the main menu and closes its free-load screen.
+		/// </summary>
+		protected void Boot()
+		{
+			Seconds(10);
+			Until(delegate { return IsShown("UIFreeLoadVerification_Lantevia"); });
+			Assert.True(commands.Click("UI Root/UIFreeLoadVerification_Lantevia/Close"));
+			Seconds(1);
+		}
+
+		/// <summary>
 		/// Boots to the main menu and taps Start.
 		/// </summary>
 		protected void StartGame()
 		{
-			Seconds(10);
+			Boot();
 			Assert.True(commands.Click("UI Root/UIMainMenu/StartGroup/Start"));
 			Seconds(1);
+		}
+
+		/// <summary>
+		/// Registers the number through the gate (opened as the world map does), verified when
+		/// asked with the code the server sent.
+		/// </summary>
+		protected void Register(Server server, string number, bool verify)
+		{
+			string gate = "UI Root/UIGateSubscription_Lantevia";
+			GameMgr.Instance.GetUIMgr().ShowUI("UIGateSubscription_Lantevia");
+			Seconds(1);
+			Assert.True(commands.Run("type " + gate + "/Number " + number));
+			Assert.True(commands.Click(gate + "/Register"));
+			WaitCalls();
+			if (verify)
+			{
+				Assert.True(commands.Run("type " + gate + "/Code " + server.GetVerifyCode(number)));
+				Assert.True(commands.Click(gate + "/Verify"));
+				WaitCalls();
+			}
+		}
+
+		/// <summary>
+		/// A new number of the shared server, registered, verified and subscribed (the carrier's
+		/// part is the test's own call), the gate closed.
+		/// </summary>
+		protected void Subscribe()
+		{
+			string number = "917" + new System.Random().Next(1000000, 10000000);
+			Register(SharedServer(), number, true);
+			SharedServer().MarkSubscribed(number);
+			Assert.True(commands.Click("UI Root/UIGateSubscription_Lantevia/Subscribe"));
+			WaitCalls();
+			Assert.Equal("subscribed", PlayerPrefs.GetString("LanteviaSubscribedState"));
 		}
 	}
 }

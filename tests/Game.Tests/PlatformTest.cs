@@ -1,7 +1,5 @@
 using System;
-using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using LORVINEX;
 using LORVINEX.Host;
 using PlatformServer;
@@ -23,9 +21,7 @@ namespace Game.Tests
 
 		public PlatformTest()
 		{
-			server = new Server(Server.GameClientId, Server.GameClientSecret, Server.GameUsername, Server.GamePassword);
-			server.log = TextWriter.Null;
-			server.Start(0);
+			server = NewServer(0);
 			World.Build(prefsPath, server.GetUrl());
 		}
 
@@ -40,24 +36,6 @@ namespace Game.Tests
 			return TorrobexPlatformMgr.Instance;
 		}
 
-		// Lets frames pass until cond holds (at most 20 s of real time).
-		private static void Until(Func<bool> cond)
-		{
-			Stopwatch watch = Stopwatch.StartNew();
-			while (!cond() && watch.Elapsed.TotalSeconds < 20)
-			{
-				Commands.Frames(1);
-				Thread.Sleep(1);
-			}
-			Assert.True(cond());
-		}
-
-		private static void WaitCalls()
-		{
-			Until(delegate { return !Platform().hasPendingRequests(); });
-			Seconds(0.5f);
-		}
-
 		private void Type(string path, string text)
 		{
 			Assert.True(commands.Run("type UI Root/" + path + " " + text));
@@ -69,24 +47,13 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Boots to the main menu and opens the gate (as the world map does) with a
-		/// registered number, verified when asked.
+		/// Boots to the main menu and opens the gate with a registered number, verified when asked.
 		/// </summary>
 		private void OpenGate(string number, bool verify)
 		{
 			Seconds(10);
 			WaitCalls();
-			GameMgr.Instance.GetUIMgr().ShowUI(Gate);
-			Seconds(1);
-			Type(Gate + "/Number", number);
-			Tap(Gate + "/Register");
-			WaitCalls();
-			if (verify)
-			{
-				Type(Gate + "/Code", server.GetVerifyCode(number));
-				Tap(Gate + "/Verify");
-				WaitCalls();
-			}
+			Register(server, number, verify);
 		}
 
 		/// <summary>

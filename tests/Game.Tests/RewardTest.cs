@@ -41,7 +41,8 @@ namespace Game.Tests
 		[Fact]
 		public void EndOfRunShowsBoxThenLevelUpThenDailyRewardThenSummary()
 		{
-			Seconds(10);
+			Boot();
+			Subscribe();
 			Udm().SetInt("RobotFinishedLevel", 0);
 			Udm().SetInt("TutorialRunDone", 1);
 			Udm().SetInt("_Goal00Runs.Track.RunPlayCountUpdate", 1);
@@ -140,7 +141,7 @@ namespace Game.Tests
 		[Fact]
 		public void FightWonCountsForGoalsAndShowsRatingPromptOnWorldMap()
 		{
-			Seconds(10);
+			Boot();
 			Udm().SetInt("RobotFinishedLevel", 0);
 			Udm().SetInt("PlayerLevel", 1);
 			GSRobot.GetDataRobotMode().GetAttack("Punch").SetOwnedByPlayer(true);

@@ -163,7 +163,7 @@ namespace Game.Tests
 		// A player who has won the tutorial (and so owns its two cards), on the world map.
 		private void ReturningPlayer()
 		{
-			Seconds(10);
+			Boot();
 			Udm().SetInt("RobotFinishedLevel", 0);
 			Attack("Punch").SetOwnedByPlayer(true);
 			Attack("Rocket").SetOwnedByPlayer(true);
