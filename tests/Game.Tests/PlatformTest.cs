@@ -58,7 +58,7 @@ namespace Game.Tests
 
 		/// <summary>
 		/// From the main menu (its free-load screen closed) to the world map at that player level,
-		/// with the run tutorial done; then a run of level 5 is started.
+		/// with the run tutorial done; then the first run is started.
 		/// </summary>
 		private void StartRun(int playerLevel)
 		{
@@ -75,7 +75,7 @@ namespace Game.Tests
 			Seconds(1);
 			Tap("UIMainMenu/StartGroup/Start");
 			Seconds(1);
-			Assert.True(commands.Run("send UI Root/UIWorldMap OnRun 5"));
+			Assert.True(commands.Run("send UI Root/UIWorldMap OnRun 1"));
 			Seconds(1);
 			WaitCalls();
 		}
@@ -242,7 +242,12 @@ namespace Game.Tests
 		[Fact]
 		public void MysteryBoxIsGatedBySubscriptionAndShowsTheServersPrize()
 		{
+			// The prize's picture is downloaded from the server once the session is up.
+			server.AddPrize("PRIZE01");
+			string picture = Path.Combine(Application.persistentDataPath, "prizes", "PRIZE01.png");
+			File.Delete(picture);
 			OpenGate(Globe, true);
+			Assert.True(File.Exists(picture));
 			Tap(Gate + "/Close");
 			StartRun(0);
 			Tap("UIRunLoadout/Play");
@@ -253,18 +258,59 @@ namespace Game.Tests
 
 			// Subscribed, the player reconnects and gets the box, with the server's prize.
 			server.MarkSubscribed(Globe);
-			server.AddPrize("PRIZE01");
-			string picture = Path.Combine(Application.persistentDataPath, "prizes", "PRIZE01.png");
-			Directory.CreateDirectory(Path.GetDirectoryName(picture));
-			File.WriteAllBytes(picture, new byte[] { 137, 80, 78, 71 });
 			Tap("UIHeartbeatFailed/Reconnect");
 			Until(delegate { return IsShown("UIMysteryBox"); });
 			WaitCalls();
 			Tap("UIMysteryBox/Closed/Box");
 			Seconds(1);
-			File.Delete(picture);
 			Assert.Equal("You just won a special prize!", Commands.FindPath("UI Root/UIMysteryBox/Opened/Prize").GetComponent<UILabel>().text);
 			Assert.NotNull(Commands.FindPath("UI Root/UIMysteryBox/Opened/RewardPicture").GetComponent<UITexture>().mainTexture);
+		}
+
+		[Fact]
+		public void FinishedRunIsSavedOnTheServerAndKeptAtTheNextStart()
+		{
+			OpenGate(Globe, true);
+			server.MarkSubscribed(Globe);
+			Tap(Gate + "/Subscribe");
+			WaitCalls();
+			StartRun(0);
+			Tap("UIRunLoadout/Play");
+			Until(delegate { return IsShown("UIRevive"); });
+			Seconds(0.5f);
+			Tap("UIRevive/Skip");
+			WaitCalls();
+			Assert.Equal(6f, Commands.FindPath("UI Root/UIRunSummary/RunSummaryWindow").transform.localPosition.x);
+			int coins = GameMgr.GetUDM().GetInt(PrefsTypes.TotalCoins, 0);
+			Assert.True(coins > 0);
+
+			// The next start's sync loads the server's copy.
+			PlayerPrefs.Save();
+			World.Build(prefsPath, server.GetUrl());
+			Seconds(10);
+			WaitCalls();
+			Assert.Equal(coins, GameMgr.GetUDM().GetInt(PrefsTypes.TotalCoins, 0));
+		}
+
+		[Fact]
+		public void ARestartedServerCostsOneReconnect()
+		{
+			Seconds(10);
+			WaitCalls();
+			int port = new Uri(server.GetUrl()).Port;
+			server.Stop();
+			server = NewServer(port);
+			Tap("UIFreeLoadVerification_Lantevia/Check");
+			WaitCalls();
+			Assert.True(IsShown("UIHeartbeatFailed"));
+
+			Tap("UIHeartbeatFailed/Reconnect");
+			WaitCalls();
+			Assert.False(IsShown("UIHeartbeatFailed"));
+			Tap("UIFreeLoadVerification_Lantevia/Check");
+			WaitCalls();
+			Assert.False(IsShown("UIHeartbeatFailed"));
+			Assert.Equal(StringConstants.StringUIFreeLoadCodeIncorrect, FreeLoadResult());
 		}
 
 		[Fact]
