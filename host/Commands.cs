@@ -1,4 +1,4 @@
-// The player's input as commands (see README): frames, seconds, click, send, tap, type, key, ui, state, quit.
+// The player's input as commands (see README): frames, seconds, click, send, drag, tap, type, key, ui, state, quit.
 using System;
 using System.Globalization;
 using System.IO;
@@ -39,6 +39,9 @@ namespace LORVINEX.Host
 				break;
 			case "send":
 				Send(words);
+				break;
+			case "drag":
+				Drag(words);
 				break;
 			case "tap":
 				Tap(words);
@@ -146,6 +149,27 @@ namespace LORVINEX.Host
 				return;
 			}
 			output.WriteLine("no active object for: " + string.Join(" ", words));
+		}
+
+		/// <summary>
+		/// Drags the widget at FROM and drops it on the one at TO, as NGUI delivers a drop: OnDrop
+		/// to every component of TO with the dragged object. The paths may hold spaces: FROM ends
+		/// at the first word after which both name objects.
+		/// </summary>
+		private void Drag(string[] words)
+		{
+			for (int split = 2; split < words.Length; split++)
+			{
+				GameObject from = FindPath(string.Join(" ", words, 1, split - 1));
+				GameObject to = FindPath(string.Join(" ", words, split, words.Length - split));
+				if (from != null && to != null)
+				{
+					UICamera.Notify(to, "OnDrop", from);
+					Frames(1);
+					return;
+				}
+			}
+			output.WriteLine("no active objects for: " + string.Join(" ", words));
 		}
 
 		private static object ParseArg(string word)

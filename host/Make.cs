@@ -58,6 +58,17 @@ namespace LORVINEX.Host
 		}
 
 		/// <summary>
+		/// A button whose tap sends methodName(argument) to target, as a button wired in the editor
+		/// with its argument does.
+		/// </summary>
+		public static UIButton Button(GameObject parent, string name, MonoBehaviour target, string methodName, object argument)
+		{
+			UIButton button = Button(parent, name, target, methodName);
+			button.onClick[0].parameters = new object[] { argument };
+			return button;
+		}
+
+		/// <summary>
 		/// A box collider, width by height, its middle centerY above the object.
 		/// </summary>
 		public static BoxCollider2D Box(GameObject go, float width, float height, float centerY, bool trigger)

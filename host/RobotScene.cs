@@ -6,6 +6,9 @@ namespace LORVINEX.Host
 {
 	public static class RobotScene
 	{
+		// The fight nodes Register builds, _DataFight00 onwards.
+		private const int FightCount = 3;
+
 		public static void BuildScreens(GameObject uiRoot)
 		{
 			BuildHUD(uiRoot);
@@ -14,8 +17,14 @@ namespace LORVINEX.Host
 			BuildComics(uiRoot);
 			BuildTitleCard(uiRoot);
 			BuildSummary(uiRoot);
-			// Coins that open a fight above the player's level from the world map.
-			uiRoot.transform.Find("UIWorldMap").GetComponent<UIWorldMap>().fastUnlockCost = 500;
+			// Each fight node's button on the world map, and the coins that open a fight above the
+			// player's level from it.
+			UIWorldMap map = uiRoot.transform.Find("UIWorldMap").GetComponent<UIWorldMap>();
+			map.fastUnlockCost = 500;
+			for (int i = 0; i < FightCount; i++)
+			{
+				Make.Label(Make.Button(map.gameObject, "Fight" + i, map, "OnFight", i).gameObject, "Label", "Fight " + i);
+			}
 		}
 
 		/// <summary>
@@ -30,8 +39,12 @@ namespace LORVINEX.Host
 			DataRobotFight tutorial = Fight(fights, 0, 0, 60, "Bite", null);
 			tutorial.comicsIntro = 1;
 			tutorial.fixedPlayerAttacksName = new string[] { "Punch", "Rocket" };
-			Fight(fights, 1, 0, 150, "Bite", "Roar").rewardCardName = "Laser";
-			Fight(fights, 2, 3, 200, "Bite", "Roar");
+			DataRobotFight second = Fight(fights, 1, 0, 150, "Bite", "Roar");
+			second.rewardCardName = "Laser";
+			DataRobotFight third = Fight(fights, 2, 3, 200, "Stomp", "Roar");
+			// Their comics after a win and after a loss.
+			second.comicsWin = third.comicsWin = 2;
+			second.comicsLose = third.comicsLose = 3;
 			fights.SetActive(true);
 
 			TutorialScene.BuildRobot(game);
@@ -41,12 +54,19 @@ namespace LORVINEX.Host
 			GameObject theme = new GameObject("ThemeCity");
 			GameObject player = Fighter("Player");
 			player.AddComponent<RobotPlayer>();
-			GameObject kaiju = Fighter("Kaiju00");
-			kaiju.AddComponent<RobotKaiju>();
+			GameObject[] kaijus = new GameObject[FightCount];
+			for (int i = 0; i < FightCount; i++)
+			{
+				kaijus[i] = Fighter("Kaiju0" + i);
+				kaijus[i].AddComponent<RobotKaiju>();
+			}
 			EngineHost.EndPrefab();
 			EngineHost.RegisterPrefab("Robot/Themes/ThemeCity", theme);
 			EngineHost.RegisterPrefab("Robot/Chars/Player", player);
-			EngineHost.RegisterPrefab("Robot/Chars/Kaiju00", kaiju);
+			foreach (GameObject kaiju in kaijus)
+			{
+				EngineHost.RegisterPrefab("Robot/Chars/" + kaiju.name, kaiju);
+			}
 		}
 
 		// The scene's "Root" object, whose children PreRobotLoader moves under GameMgr.
@@ -74,6 +94,7 @@ namespace LORVINEX.Host
 			Step(rocket, RobotAnimType.Rocket, 15, "");
 			Step(Attack(go, "Laser", "L", RobotAttackColor.Red, 5f), RobotAnimType.Sword, 40, "");
 			Step(Attack(go, "Bite", "B", RobotAttackColor.Yellow, 3f), RobotAnimType.Punch, 10, "");
+			Step(Attack(go, "Stomp", "S", RobotAttackColor.Yellow, 4f), RobotAnimType.Punch, 15, "");
 			DataRobotAttack roar = Attack(go, "Roar", "O", RobotAttackColor.Green, 8f);
 			roar.info.targetSelf = true;
 			Step(roar, RobotAnimType.Shield, 0, "EffectRage");
@@ -116,11 +137,12 @@ namespace LORVINEX.Host
 			Make.Child<DataEffectOverTime>(parent, name).info = info;
 		}
 
-		// _DataFightNN: one fight against Kaiju00 and the kaiju's attacks (DataKaijuAttack children).
+		// _DataFightNN: one fight against its own kaiju, Kaiju0N, and the kaiju's attacks
+		// (DataKaijuAttack children).
 		private static DataRobotFight Fight(GameObject parent, int level, int playerLevel, int hp, string attack1, string attack2)
 		{
 			DataRobotFight fight = Make.Child<DataRobotFight>(parent, "_DataFight0" + level);
-			fight.kaijuName = "Kaiju00";
+			fight.kaijuName = "Kaiju0" + level;
 			fight.theme = "ThemeCity";
 			fight.playerLevel = playerLevel;
 			fight.info.baseHP = hp;
@@ -240,14 +262,18 @@ namespace LORVINEX.Host
 			Make.Button(go, "Close", select, "OnCancel");
 		}
 
-		// Comics001, the tutorial's intro: two panels, then "tap to continue".
+		// Comics001, the tutorial's intro, Comics002 after a won fight and Comics003 after a lost
+		// one: two panels each, then "tap to continue".
 		private static void BuildComics(GameObject uiRoot)
 		{
 			UIComics comics = Make.Panel<UIComics>(uiRoot, "UIComics");
 			GameObject go = comics.gameObject;
-			GameObject comic = Make.Child(go, "Comics001");
-			Make.Child<UISprite>(comic, "Panel1");
-			Make.Child<UISprite>(comic, "Panel2");
+			for (int i = 1; i <= 3; i++)
+			{
+				GameObject comic = Make.Child(go, "Comics00" + i);
+				Make.Child<UISprite>(comic, "Panel1");
+				Make.Child<UISprite>(comic, "Panel2");
+			}
 			comics.widgetContinue = Make.Label(go, "Continue", "Tap to continue");
 		}
 

@@ -5,8 +5,23 @@ namespace LORVINEX.Host
 {
 	public static class RunScene
 	{
+		// The run episodes of the scene's _DataRuns, _DataCity00 onwards.
+		private static readonly string[] cities = { "City 1", "City 2" };
+
 		public static void BuildScreens(GameObject uiRoot)
 		{
+			// Each episode's button on the world map, and on the main menu's episode select.
+			UIWorldMap map = uiRoot.transform.Find("UIWorldMap").GetComponent<UIWorldMap>();
+			UIMainMenu menu = uiRoot.transform.Find("UIMainMenu").GetComponent<UIMainMenu>();
+			Make.Button(menu.gameObject, "Episodes", menu, "OnStartMPGame");
+			UIEpSelect episodes = Make.Panel<UIEpSelect>(uiRoot, "UIEpSelect");
+			for (int i = 0; i < cities.Length; i++)
+			{
+				Make.Label(Make.Button(map.gameObject, "Run" + i, map, "OnRun", i).gameObject, "Label", cities[i]);
+				Make.Label(Make.Button(episodes.gameObject, "Episode" + i, episodes, "OnEpisode", i).gameObject, "Label", cities[i]);
+			}
+			Make.Button(episodes.gameObject, "Close", episodes, "OnCancel");
+
 			UIHUD hud = Make.Panel<UIHUD>(uiRoot, "UIHUD");
 			PrefsLabel(hud.gameObject, "Coins", PrefsTypes.CurrentCoins, "(c)");
 			PrefsLabel(hud.gameObject, "Distance", PrefsTypes.RunPlayerDistance, "m");
@@ -87,26 +102,19 @@ namespace LORVINEX.Host
 			scenery.yPos = new MinMaxF(3f, 3f);
 			scenery.scaling = new MinMaxF(1f, 2f);
 
-			GameObject ground = Runner<RunnerGround>("RunnerRedStar", 0f).gameObject;
-			PowerUpController magnetOn = Make.Child<PowerUpController>(ground, "Magnet");
-			magnetOn.gameObject.tag = "Player";
-			Make.Box(magnetOn.gameObject, 10f, 8f, 0.5f, true).enabled = false;
-			RunnerVehicle jet = Runner<RunnerVehicle>("RunnerJet", 11f);
-			jet.rigidbody2D.gravityScale = 0.3f;
-			jet.jumpSpeed = 4f;
-			ProjectileGenerator gun = Make.Child<ProjectileGenerator>(jet.gameObject, "Gun");
-			gun.transform.localPosition = new Vector3(0.6f, 1f, 0f);
-			gun.source = laser;
-			gun.initCount = 5;
-			gun.manualFire = true;
+			// Every runner the game names: three on the ground, three in the sky.
+			GameObject[] runners = { GroundRunner("RunnerRedStar"), GroundRunner("RunnerBlueSpade"), GroundRunner("RunnerPinkHeart"),
+				SkyRunner("RunnerJet", laser), SkyRunner("RunnerLion", laser), SkyRunner("RunnerEagle", laser) };
 			EngineHost.EndPrefab();
 
 			EngineHost.RegisterPrefab("Run/Themes/ThemeCity00", theme);
 			EngineHost.RegisterPrefab("Run/Sections/Section00", section0);
 			EngineHost.RegisterPrefab("Run/Sections/Section01", section1);
 			EngineHost.RegisterPrefab("Run/Sections/Section02", section2);
-			EngineHost.RegisterPrefab("Run/Runners/RunnerRedStar", ground);
-			EngineHost.RegisterPrefab("Run/Runners/RunnerJet", jet.gameObject);
+			foreach (GameObject runner in runners)
+			{
+				EngineHost.RegisterPrefab("Run/Runners/" + runner.name, runner);
+			}
 
 			GameObject data = Make.Child(game.gameObject, "_DataRunMode");
 			game.dataPowerUp = data.AddComponent<DataPowerUp>();
@@ -146,8 +154,10 @@ namespace LORVINEX.Host
 			air.spawnLand = false;
 
 			GameObject runs = Make.Child(mode, "_DataRuns");
-			City(runs, "_DataCity00", "City 1");
-			City(runs, "_DataCity01", "City 2");
+			for (int i = 0; i < cities.Length; i++)
+			{
+				City(runs, "_DataCity0" + i, cities[i]);
+			}
 			TutorialScene.BuildRun(mode);
 		}
 
@@ -282,6 +292,30 @@ namespace LORVINEX.Host
 			GameObject sprite = Make.Child<Animator>(go, "PlayerSprite").gameObject;
 			sprite.AddComponent<AnimatorHelper>();
 			return runner;
+		}
+
+		// A ground runner with the magnet's reach.
+		private static GameObject GroundRunner(string name)
+		{
+			GameObject ground = Runner<RunnerGround>(name, 0f).gameObject;
+			PowerUpController magnetOn = Make.Child<PowerUpController>(ground, "Magnet");
+			magnetOn.gameObject.tag = "Player";
+			Make.Box(magnetOn.gameObject, 10f, 8f, 0.5f, true).enabled = false;
+			return ground;
+		}
+
+		// A sky runner with its gun.
+		private static GameObject SkyRunner(string name, GameObject laser)
+		{
+			RunnerVehicle vehicle = Runner<RunnerVehicle>(name, 11f);
+			vehicle.rigidbody2D.gravityScale = 0.3f;
+			vehicle.jumpSpeed = 4f;
+			ProjectileGenerator gun = Make.Child<ProjectileGenerator>(vehicle.gameObject, "Gun");
+			gun.transform.localPosition = new Vector3(0.6f, 1f, 0f);
+			gun.source = laser;
+			gun.initCount = 5;
+			gun.manualFire = true;
+			return vehicle.gameObject;
 		}
 
 		private static void PrefsLabel(GameObject parent, string name, string prefName, string postfix)

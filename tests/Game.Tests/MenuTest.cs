@@ -39,7 +39,7 @@ namespace Game.Tests
 			GSRobot.GetDataRobotMode().GetAttack("Punch").SetOwnedByPlayer(true);
 			GSRobot.GetDataRobotMode().GetAttack("Rocket").SetOwnedByPlayer(true);
 			ToWorldMap();
-			commands.Run("send UI Root/UIWorldMap OnFight 1");
+			commands.Run("click UI Root/UIWorldMap/Fight1");
 			Click("UIKaijuSelect/Fight");
 			Seconds(3);
 			Click("UIRobotTitleCard/Continue");
@@ -122,7 +122,7 @@ namespace Game.Tests
 			List<string> texts = new List<string>();
 			ToWorldMap();
 			GameMgr.Instance.GetNotifyMgr().AddListener(NotifyType.RunTutorialText, delegate(Notify n) { texts.Add((string)n.data["name"]); });
-			commands.Run("send UI Root/UIWorldMap OnRun 0");
+			commands.Run("click UI Root/UIWorldMap/Run0");
 			Seconds(3);
 			Assert.True(IsShown("UITapToStart"));
 			commands.Run("tap");
@@ -149,7 +149,7 @@ namespace Game.Tests
 		public void RunQuitFromPauseMidTutorialEndsTheTutorial()
 		{
 			ToWorldMap();
-			commands.Run("send UI Root/UIWorldMap OnRun 0");
+			commands.Run("click UI Root/UIWorldMap/Run0");
 			Seconds(3);
 			commands.Run("tap");
 			WaitFor(delegate() { return IsShown("UITutorial"); });

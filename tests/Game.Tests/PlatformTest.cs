@@ -75,7 +75,7 @@ namespace Game.Tests
 			Seconds(1);
 			Tap("UIMainMenu/StartGroup/Start");
 			Seconds(1);
-			Assert.True(commands.Run("send UI Root/UIWorldMap OnRun 1"));
+			Assert.True(commands.Run("click UI Root/UIWorldMap/Run1"));
 			Seconds(1);
 			WaitCalls();
 		}

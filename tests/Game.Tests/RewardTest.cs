@@ -31,7 +31,7 @@ namespace Game.Tests
 		{
 			Seconds(10);
 			GameMgr.Instance.GetUIMgr().ShowUI(screen, param);
-			Seconds(1);
+			WaitCalls();
 		}
 
 		/// <summary>
@@ -49,7 +49,7 @@ namespace Game.Tests
 			Udm().SetInt("_Goal00Coins.Track.CoinEarned", 95);
 			Assert.True(commands.Click("UI Root/UIMainMenu/StartGroup/Start"));
 			Seconds(1);
-			commands.Run("send UI Root/UIWorldMap OnRun 1");
+			commands.Run("click UI Root/UIWorldMap/Run1");
 			Seconds(2);
 			Assert.True(commands.Click("UI Root/UIRunLoadout/Play"));
 			Seconds(0.5f);
@@ -149,7 +149,7 @@ namespace Game.Tests
 			Assert.True(commands.Click("UI Root/UIMainMenu/StartGroup/Start"));
 			Seconds(1);
 			Assert.False(IsShown("UIRatingPrompt1"));
-			commands.Run("send UI Root/UIWorldMap OnFight 1");
+			commands.Run("click UI Root/UIWorldMap/Fight1");
 			Seconds(1);
 			Assert.True(commands.Click("UI Root/UIKaijuSelect/Fight"));
 			Seconds(3);
@@ -160,12 +160,16 @@ namespace Game.Tests
 			commands.Click("UI Root/UIRobotLoadout/Equip");
 			Seconds(0.1f);
 			Assert.True(commands.Click("UI Root/UIRobotLoadout/Play"));
+			bool comic = false;
 			for (int i = 0; i < 600 && !IsShown("UIRobotSummary"); i++)
 			{
 				commands.Click("UI Root/UIHUDRobot/Attack1");
 				commands.Click("UI Root/UIHUDRobot/Attack2");
+				comic |= Commands.FindPath("UI Root/UIComics/Comics002") != null;
+				commands.Run("tap");
 				Seconds(0.2f);
 			}
+			Assert.True(comic);
 			Seconds(0.5f);
 			Assert.True(commands.Click("UI Root/UIRobotSummary/Continue"));
 			Seconds(1);

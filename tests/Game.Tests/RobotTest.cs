@@ -66,10 +66,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ADraggedCardIsEquippedOnlyOnASlotOfItsColourAndFightsTheNodesOwnKaiju()
+		{
+			OpenLoadout();
+			AttackDragDropContainer red = Commands.FindPath("UI Root/UIRobotLoadout/Slot1").GetComponent<AttackDragDropContainer>();
+			AttackDragDropContainer pink = Commands.FindPath("UI Root/UIRobotLoadout/Slot2").GetComponent<AttackDragDropContainer>();
+			Assert.True(commands.Run("drag UI Root/UIRobotLoadout/Cards/Rocket UI Root/UIRobotLoadout/Slot1"));
+			Assert.Null(red.info);
+			Assert.True(commands.Run("drag UI Root/UIRobotLoadout/Cards/Rocket UI Root/UIRobotLoadout/Slot2"));
+			Assert.True(commands.Run("drag UI Root/UIRobotLoadout/Cards/Punch UI Root/UIRobotLoadout/Slot1"));
+			Assert.Equal("Rocket", pink.info.name);
+			Assert.Equal("Punch", red.info.name);
+
+			Assert.True(commands.Click("UI Root/UIRobotLoadout/Play"));
+			Seconds(1);
+			Assert.True(IsShown("UIHUDRobot"));
+			Assert.NotNull(GameObject.Find("Kaiju01"));
+			Assert.Null(GameObject.Find("Kaiju00"));
+		}
+
+		[Fact]
 		public void FastUnlockWithTooFewCoinsOpensTheCoinStore()
 		{
 			ReturningPlayer();
-			Assert.True(commands.Run("send UI Root/UIWorldMap OnFight 2"));
+			Assert.True(commands.Run("click UI Root/UIWorldMap/Fight2"));
 			Seconds(1);
 			Assert.True(Commands.FindPath("UI Root/UIKaijuSelect/FastUnlock") != null);
 			Assert.Null(Commands.FindPath("UI Root/UIKaijuSelect/Fight"));
@@ -99,7 +119,7 @@ namespace Game.Tests
 			Seconds(0.1f);
 			Assert.True(commands.Click("UI Root/UIRobotLoadout/Play"));
 
-			FightUntilSummary(false);
+			Assert.Equal("Comics003", FightUntilSummary(false));
 			Assert.True(Commands.FindPath("UI Root/UIRobotSummary/LoseGroup") != null);
 			Assert.Null(Commands.FindPath("UI Root/UIRobotSummary/RewardCard"));
 			Assert.Equal(0, Udm().GetInt("RobotPlayerWin", -1));
@@ -176,7 +196,7 @@ namespace Game.Tests
 		private void OpenLoadout()
 		{
 			ReturningPlayer();
-			commands.Run("send UI Root/UIWorldMap OnFight 1");
+			commands.Run("click UI Root/UIWorldMap/Fight1");
 			Seconds(1);
 			Assert.True(commands.Click("UI Root/UIKaijuSelect/Fight"));
 			Seconds(3);
@@ -185,9 +205,11 @@ namespace Game.Tests
 			Assert.True(IsShown("UIRobotLoadout"));
 		}
 
-		// Taps every attack button (or none) until the fight's summary shows.
-		private void FightUntilSummary(bool attack)
+		// Taps every attack button (or none) until the fight's summary shows, and through the comic
+		// shown on the way; returns that comic's name, or null.
+		private string FightUntilSummary(bool attack)
 		{
+			string comic = null;
 			for (int i = 0; i < 600 && !IsShown("UIRobotSummary"); i++)
 			{
 				if (attack && IsShown("UIHUDRobot"))
@@ -195,10 +217,19 @@ namespace Game.Tests
 					commands.Click("UI Root/UIHUDRobot/Attack1");
 					commands.Click("UI Root/UIHUDRobot/Attack2");
 				}
+				for (int c = 2; c <= 3 && IsShown("UIComics"); c++)
+				{
+					comic = Commands.FindPath("UI Root/UIComics/Comics00" + c) != null ? "Comics00" + c : comic;
+				}
+				if (IsShown("UIComics"))
+				{
+					commands.Run("tap");
+				}
 				Seconds(0.2f);
 			}
 			Seconds(0.5f);
 			Assert.True(IsShown("UIRobotSummary"));
+			return comic;
 		}
 	}
 }

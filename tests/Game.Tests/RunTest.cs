@@ -226,6 +226,39 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void EpisodeSelectStartsTheChosenEpisode()
+		{
+			GameMgr.GetUDM().SetInt(PrefsTypes.TutorialRunDone, 1);
+			Boot();
+			Assert.True(commands.Click("UI Root/UIMainMenu/Episodes"));
+			Seconds(1);
+			Assert.True(commands.Click("UI Root/UIEpSelect/Episode1"));
+			Seconds(2);
+			Assert.Equal("run", StateName());
+			Assert.Equal(1, GameMgr.GetUDM().GetInt("RunCurrentLevel", 0));
+			Assert.False(IsShown("UIEpSelect"));
+			Assert.True(IsShown("UIRunLoadout"));
+		}
+
+		[Fact]
+		public void TheCheatChosenRunnerIsTheOneThatRuns()
+		{
+			GameMgr.GetUDM().SetInt(PrefsTypes.RobotFinishedLevel, 0);
+			GameMgr.GetUDM().SetInt(PrefsTypes.TutorialRunDone, 1);
+			StartGame();
+			Assert.True(commands.Click("UI Root/UIWorldMap/Cheat"));
+			Seconds(1);
+			Assert.True(commands.Click("UI Root/UICheat/Scroll/Grid/Use Blue Spade"));
+			Assert.True(commands.Click("UI Root/UICheat/Back"));
+			Seconds(1);
+			Assert.True(commands.Click("UI Root/UIWorldMap/Run1"));
+			Seconds(2);
+			Play();
+			Assert.IsType<RunnerGround>(Runner());
+			Assert.Equal(RunnerPlane.Ground, Runner().GetRunnerPlane());
+		}
+
 		/// <summary>
 		/// From the world map to run level 1, the fight tutorial and today's daily reward behind the
 		/// player; with the run tutorial done the loadout comes first, else tap to start.
@@ -242,7 +275,7 @@ namespace Game.Tests
 			udm.SetInt(PrefsTypes.DailyRewardCount, 1);
 			StartGame();
 			Assert.True(IsShown("UIWorldMap"));
-			commands.Run("send UI Root/UIWorldMap OnRun 1");
+			commands.Run("click UI Root/UIWorldMap/Run1");
 			Seconds(2);
 		}
 

@@ -12,6 +12,8 @@ public class EventDelegate
 	public MonoBehaviour target;
 	public string methodName;
 	public bool oneShot = false;
+	// The arguments wired in the inspector, handed to the method in order.
+	public object[] parameters;
 
 	[NonSerialized] Callback mCallback;
 
@@ -29,7 +31,7 @@ public class EventDelegate
 	}
 
 	// Calls the delegate; one on a destroyed behaviour is skipped. Copies made by Instantiate
-	// (no raw delegate) call target.methodName().
+	// (no raw delegate) call target.methodName(parameters).
 	public void Execute()
 	{
 		if (mCallback != null)
@@ -42,10 +44,15 @@ public class EventDelegate
 		}
 		if (target != null && !string.IsNullOrEmpty(methodName))
 		{
-			MethodInfo method = target.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+			Type[] types = Type.EmptyTypes;
+			if (parameters != null)
+			{
+				types = Array.ConvertAll(parameters, delegate(object p) { return p.GetType(); });
+			}
+			MethodInfo method = target.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, types, null);
 			if (method != null)
 			{
-				method.Invoke(target, null);
+				method.Invoke(target, parameters);
 			}
 		}
 	}

@@ -1,0 +1,24 @@
+using UnityEngine;
+
+namespace LORVINEX
+{
+	/// <summary>
+	/// The episode select the main menu opens: each button starts the run of its episode.
+	/// </summary>
+	public class UIEpSelect : UIBase
+	{
+		/// <summary>
+		/// Starts that episode's run, as the cheat panel's OnPlayRun does.
+		/// </summary>
+		public void OnEpisode(int episode)
+		{
+			if (!CanClickButtons() || GetGameStateMgr() == null)
+			{
+				return;
+			}
+			GetUIMgr().HideActiveUI();
+			GameMgr.GetUDM().SetInt("RunCurrentLevel", episode);
+			GetGameStateMgr().SetState("prerun");
+		}
+	}
+}
