@@ -685,6 +685,12 @@ namespace LORVINEX
 		
 		public void OnDismissSummary (Notify n)
 		{
+			// A completed level shows its level-up (then a due daily reward) first; each posts
+			// UIRobotSummaryClicked again when done.
+			if (GetAchievementMgr ().IsLevelComplete (-1)) {
+				GetUIMgr ().ShowUI ("UILevelUp");
+				return;
+			}
 			GetNotifyMgr ().RemoveListener (NotifyType.UIRobotSummaryClicked, OnDismissSummary);
 			fsm.SetState ("Quit", false);
 		}

@@ -38,6 +38,7 @@ namespace LORVINEX {
 				if(GameMgr.Instance.GetGameStateMgr().GetCurrentStateName().Equals("robot"))
 				{
 					Debug.Log("finished robot");
+					GetNotifyMgr().PostNotify(NotifyType.UIRobotSummaryClicked, this);
 				}
 				else{
 

@@ -109,7 +109,7 @@ namespace LORVINEX
 
         /// <summary>
         /// A pending daily reward takes precedence over the run summary. No summary is shown in the
-        /// robot state.
+        /// robot state: the fight goes on to the world map.
         /// </summary>
         public override void OnFinishedHide()
         {
@@ -130,6 +130,7 @@ namespace LORVINEX
                     if (GameMgr.Instance.GetGameStateMgr().GetCurrentStateName().Equals("robot"))
                     {
                         Debug.Log("finished robot");
+                        GetNotifyMgr().PostNotify(NotifyType.UIRobotSummaryClicked, this);
                     }
                     else
                     {

@@ -108,6 +108,41 @@ namespace Game.Tests
 			Assert.False(Attack("Laser").IsOwnedByPlayer());
 		}
 
+		/// <summary>
+		/// A level-1 player with the coins goal done wins fight 1: level-up with its coins, the
+		/// daily reward, then the world map at level 2.
+		/// </summary>
+		[Fact]
+		public void AFightWonThatCompletesTheLevelShowsLevelUpThenDailyReward()
+		{
+			OpenLoadout();
+			Udm().SetInt("PlayerLevel", 1);
+			Udm().AddCoins(300);
+			commands.Click("UI Root/UIRobotLoadout/Equip");
+			commands.Click("UI Root/UIRobotLoadout/Cards/Rocket");
+			commands.Click("UI Root/UIRobotLoadout/Equip");
+			Seconds(0.1f);
+			Assert.True(commands.Click("UI Root/UIRobotLoadout/Play"));
+			FightUntilSummary(true);
+			Assert.True(commands.Click("UI Root/UIRobotSummary/Continue"));
+			Seconds(1);
+
+			Assert.True(IsShown("UILevelUp"));
+			Assert.Equal("robot", StateName());
+			Assert.StartsWith("Level up!", Commands.FindPath("UI Root/UILevelUp/GroupKey/Title").GetComponent<UILabel>().text);
+			Assert.Equal("400(c)", Commands.FindPath("UI Root/UILevelUp/GroupKey/CoinsAmount").GetComponent<UILabel>().text);
+			commands.Run("tap");
+			Seconds(1);
+			Assert.True(IsShown("UIDailyReward"));
+			Assert.False(IsShown("UILevelUp"));
+			commands.Run("tap");
+			Seconds(1);
+			Assert.Equal("mainmenu", StateName());
+			Assert.False(IsShown("UIDailyReward"));
+			Assert.Equal("Level 2", Commands.FindPath("UI Root/UIWorldMap/Level").GetComponent<UILabel>().text);
+			Assert.False(GameMgr.Instance.GetDailyReward().Exists());
+		}
+
 		[Fact]
 		public void EffectsEndingOnTheSameFrameAreAllRemovedThatFrame()
 		{
