@@ -11,6 +11,7 @@ public class UIStoreCoins : UITabbed
 	public InfoClip			coinsCountUp;
 	private int				coinTweenCounter;
 	private int				coinPrev;
+	private int				coinEnd;
 
 	public UIStoreCoins() { }
 	
@@ -41,8 +42,15 @@ public class UIStoreCoins : UITabbed
 		}
 	}
 
+	// Closing the store ends the count-up: the tween stops and the bought total is written.
 	void OnDisable()
-	{	}
+	{
+		iTween.Stop(gameObject);
+		if (coinPrev != coinEnd) {
+			coinPrev = coinEnd;
+			GameMgr.GetUDM().SetInt("TotalCoins", coinEnd);
+		}
+	}
 
 	public void OnBuy(string iapID)
 	{
@@ -98,6 +106,7 @@ public class UIStoreCoins : UITabbed
 		iTween.ValueTo(gameObject, h);
 		// Seeds the dedupe so the first callback at the start value does not write or play sound.
 		coinPrev = start;
+		coinEnd = end;
 	}
 
 	/// <summary>

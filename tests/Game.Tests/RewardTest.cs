@@ -118,6 +118,32 @@ namespace Game.Tests
 			Assert.Equal(1000, Udm().GetInt("TotalCoins", 0));
 		}
 
+		/// <summary>
+		/// The store closed right after Buy: the count-up ends with all the bought coins, and
+		/// opening the store again writes nothing over them.
+		/// </summary>
+		[Fact]
+		public void CoinStoreClosedRightAfterBuyKeepsAllTheCoinsOnce()
+		{
+			Seconds(10);
+			Udm().BoughtGems(5);
+			Commands.FindPath("UI Root/UIMainMenu").SendMessage("OnCoinsStore");
+			Seconds(1);
+			Assert.True(commands.Click("UI Root/UIStoreCoins/convert_coins_small/Buy"));
+			Commands.Frames(3);
+			Assert.True(commands.Click("UI Root/UIStoreCoins/Close"));
+			Seconds(1);
+			Assert.False(IsShown("UIStoreCoins"));
+			Assert.Equal(0, Udm().GetInt("TotalGems", 0));
+			Assert.Equal(1000, Udm().GetInt("TotalCoins", 0));
+
+			Assert.True(Udm().UseCoins(552));
+			Commands.FindPath("UI Root/UIMainMenu").SendMessage("OnCoinsStore");
+			Seconds(1);
+			Assert.True(IsShown("UIStoreCoins"));
+			Assert.Equal(448, Udm().GetInt("TotalCoins", 0));
+		}
+
 		[Fact]
 		public void CharacterStoreTabsOpenFromMainMenuOnceShown()
 		{
