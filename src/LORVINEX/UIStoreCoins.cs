@@ -17,8 +17,7 @@ public class UIStoreCoins : UITabbed
 	
 	void OnEnable()
 	{
-		// The analytics below are sent on each enable while "HasVisitedStore" stays 0; nothing
-		// here sets it.
+		// The analytics below are sent on the first visit only; "HasVisitedStore" is set once they are.
 		int visited = GameMgr.GetUDM().GetInt("HasVisitedStore", 0);
 		if (visited == 0) {		//if first time to visit Store, report analytics for data
 			UserDataMgr udm = GameMgr.GetUDM();		
@@ -39,6 +38,7 @@ public class UIStoreCoins : UITabbed
 			Analytics.EventAddData("view.playerlevel", level.ToString());
 			Analytics.EventAddData("view.totalplayingtime", totalPlayingTime.ToString());
 			Analytics.EventDataEnd();
+			udm.SetInt("HasVisitedStore", 1);
 		}
 	}
 
