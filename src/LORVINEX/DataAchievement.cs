@@ -425,13 +425,13 @@ namespace LORVINEX
 				GameMgr.GetUDM().SetInt(GetPrefsName() + "_RunFinish", runFinished);
 
 				// Analytics: Send that user completed a goal
-				Analytics.EventDataBegin();
+				GA.Analytics.EventDataBegin();
 				// The event name holds the description text, so editing the description changes
 				// the event name.
-				Analytics.EventSetName("complete.goal." + desc);
-				Analytics.EventAddData("timeelapsed", elapsedTime.ToString());
-				Analytics.EventAddData("runstocomplete", runCount.ToString());
-				Analytics.EventDataEnd();
+				GA.Analytics.EventSetName("complete.goal." + desc);
+				GA.Analytics.EventAddData("timeelapsed", elapsedTime.ToString());
+				GA.Analytics.EventAddData("runstocomplete", runCount.ToString());
+				GA.Analytics.EventDataEnd();
 			}
 		}
 

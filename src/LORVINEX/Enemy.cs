@@ -275,9 +275,9 @@ namespace LORVINEX
 						Util.SetAnimation(goSprite,"Enter");
 						if (spawnEventName.Length > 0)
 						{
-                            Analytics.EventDataBegin();
-							Analytics.EventSetName("run.spawn."+spawnEventName);
-                            Analytics.EventDataEnd();
+                            GA.Analytics.EventDataBegin();
+							GA.Analytics.EventSetName("run.spawn."+spawnEventName);
+                            GA.Analytics.EventDataEnd();
 						}
 						yield break;
 					}
@@ -596,9 +596,9 @@ namespace LORVINEX
 		
 		public static void TrackDeath(string name,string src)
 		{
-            Analytics.EventDataBegin();
-			Analytics.EventSetName("run.death."+name+"."+src);
-			Analytics.EventDataEnd();
+            GA.Analytics.EventDataBegin();
+			GA.Analytics.EventSetName("run.death."+name+"."+src);
+			GA.Analytics.EventDataEnd();
 		}
 
 		string GetThemeName()

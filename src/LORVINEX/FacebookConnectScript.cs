@@ -42,9 +42,9 @@ namespace LORVINEX
 		// Second handler of the settings login button, after the login call itself.
 		public void OnSettingsLoginCalled()
 		{
-			Analytics.EventDataBegin();
-			Analytics.EventSetName("complete.facebook.login.settings");
-			Analytics.EventDataEnd();
+			GA.Analytics.EventDataBegin();
+			GA.Analytics.EventSetName("complete.facebook.login.settings");
+			GA.Analytics.EventDataEnd();
 		}
 
 		private void OnLoginResult(FBResult result)

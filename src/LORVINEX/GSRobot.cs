@@ -610,20 +610,20 @@ namespace LORVINEX
 
 			/* Mark clear tutorial */
 			if(this.IsTutorial()) {
-				Analytics.EventDataBegin();
-				Analytics.EventSetName("robot.tutorial.complete");
-				Analytics.EventDataEnd();
+				GA.Analytics.EventDataBegin();
+				GA.Analytics.EventSetName("robot.tutorial.complete");
+				GA.Analytics.EventDataEnd();
 			}
 
 			int playerLevel = GameMgr.GetUDM().GetInt("PlayerLevel", 0);
 			// The loss event reports the kaiju's remaining HP percent, and the win event reports
 			// the robot's. Both return -1 when there is no Hitpoints component.
-			Analytics.EventDataBegin();
-			Analytics.EventSetName("robot." + kaijuName + ".loss");
-			Analytics.EventAddData("elapsedtime", timeElapsed.ToString());
-			Analytics.EventAddData("hppercentage", GetKaijuCurrentHP().ToString());
-			Analytics.EventAddData("playerlevel", playerLevel.ToString());
-			Analytics.EventDataEnd();
+			GA.Analytics.EventDataBegin();
+			GA.Analytics.EventSetName("robot." + kaijuName + ".loss");
+			GA.Analytics.EventAddData("elapsedtime", timeElapsed.ToString());
+			GA.Analytics.EventAddData("hppercentage", GetKaijuCurrentHP().ToString());
+			GA.Analytics.EventAddData("playerlevel", playerLevel.ToString());
+			GA.Analytics.EventDataEnd();
 
 			/* Track for SoftLock */
 			if(GameMgr.GetUDM().HasKey("RobotPlayerLoss") == false) {
@@ -663,19 +663,19 @@ namespace LORVINEX
 			/* Player Win Analytics */
 			int playerLevel = GameMgr.GetUDM().GetInt("PlayerLevel", 0);
 			if(currFightLevel == 0) {
-				Analytics.EventDataBegin();
-				Analytics.EventSetName("robot.tutorial.win");
-				Analytics.EventAddData("elapsedtime", timeElapsed.ToString());
-				Analytics.EventAddData("hppercentage", GetRobotCurrentHP().ToString());
-				Analytics.EventAddData("playerlevel", playerLevel.ToString());
-				Analytics.EventDataEnd();
+				GA.Analytics.EventDataBegin();
+				GA.Analytics.EventSetName("robot.tutorial.win");
+				GA.Analytics.EventAddData("elapsedtime", timeElapsed.ToString());
+				GA.Analytics.EventAddData("hppercentage", GetRobotCurrentHP().ToString());
+				GA.Analytics.EventAddData("playerlevel", playerLevel.ToString());
+				GA.Analytics.EventDataEnd();
 			} else {
-				Analytics.EventDataBegin();
-				Analytics.EventSetName("robot." + goKaiju.name + ".win");
-				Analytics.EventAddData("elapsedtime", timeElapsed.ToString());
-				Analytics.EventAddData("hppercentage", GetRobotCurrentHP().ToString());
-				Analytics.EventAddData("playerlevel", playerLevel.ToString());
-				Analytics.EventDataEnd();
+				GA.Analytics.EventDataBegin();
+				GA.Analytics.EventSetName("robot." + goKaiju.name + ".win");
+				GA.Analytics.EventAddData("elapsedtime", timeElapsed.ToString());
+				GA.Analytics.EventAddData("hppercentage", GetRobotCurrentHP().ToString());
+				GA.Analytics.EventAddData("playerlevel", playerLevel.ToString());
+				GA.Analytics.EventDataEnd();
 
 				if (rateShowOnWM == true) {
 					UserDataMgr.RateShowOnWM ();
@@ -717,10 +717,10 @@ namespace LORVINEX
 			// A retry sent from the results screen does not count as a pause retry in the
 			// analytics.
 			if (n.sender.GetType () != typeof(UIRobotSummary)) {
-				Analytics.EventDataBegin ();
-				Analytics.EventSetName ("robot." + kaijuName + ".retry.pause");
-				Analytics.EventAddData ("elapsedtime", timeElapsed.ToString ());
-				Analytics.EventDataEnd ();
+				GA.Analytics.EventDataBegin ();
+				GA.Analytics.EventSetName ("robot." + kaijuName + ".retry.pause");
+				GA.Analytics.EventAddData ("elapsedtime", timeElapsed.ToString ());
+				GA.Analytics.EventDataEnd ();
 			}
 			
 			fsm.SetState ("Generate", false);
@@ -733,10 +733,10 @@ namespace LORVINEX
 			if (this.IsTutorial ()) {
 				kaijuName = "tutorial";
 			}
-			Analytics.EventDataBegin ();
-			Analytics.EventSetName ("robot." + kaijuName + ".map.pause");
-			Analytics.EventAddData ("elapsedtime", timeElapsed.ToString ());
-			Analytics.EventDataEnd ();
+			GA.Analytics.EventDataBegin ();
+			GA.Analytics.EventSetName ("robot." + kaijuName + ".map.pause");
+			GA.Analytics.EventAddData ("elapsedtime", timeElapsed.ToString ());
+			GA.Analytics.EventDataEnd ();
 			
 			fsm.SetState ("Quit", false);
 		}

@@ -322,9 +322,9 @@ namespace LORVINEX
 			// location name.
 			if (GameMgr.GetUDM().GetInt("TutorialRunDone", 0) != 0)
 			{
-				Analytics.EventDataBegin();
-				Analytics.EventSetName("run.start." + locName);
-				Analytics.EventDataEnd();
+				GA.Analytics.EventDataBegin();
+				GA.Analytics.EventSetName("run.start." + locName);
+				GA.Analytics.EventDataEnd();
 			}
         }
 
@@ -699,16 +699,16 @@ namespace LORVINEX
             {
                 if (newDistanceRecord == true)
                 {
-                    Analytics.EventDataBegin();
-                    Analytics.EventSetName("run.newhigh.distance");
-                    Analytics.EventDataEnd();
+                    GA.Analytics.EventDataBegin();
+                    GA.Analytics.EventSetName("run.newhigh.distance");
+                    GA.Analytics.EventDataEnd();
                 }
 
                 if (newCoinRecord == true)
                 {
-                    Analytics.EventDataBegin();
-                    Analytics.EventSetName("run.newhigh.coins");
-                    Analytics.EventDataEnd();
+                    GA.Analytics.EventDataBegin();
+                    GA.Analytics.EventSetName("run.newhigh.coins");
+                    GA.Analytics.EventDataEnd();
                 }
             }
         }
@@ -740,18 +740,18 @@ namespace LORVINEX
         
         private void OnRunGroundTutorialDone(Notify n)
         {
-			Analytics.EventDataBegin();
-			Analytics.EventSetName("run.tutorial.ground");
-			Analytics.EventAddData("timeelapsed", timeInRun.ToString());
-			Analytics.EventDataEnd();
+			GA.Analytics.EventDataBegin();
+			GA.Analytics.EventSetName("run.tutorial.ground");
+			GA.Analytics.EventAddData("timeelapsed", timeInRun.ToString());
+			GA.Analytics.EventDataEnd();
 		}
 		
 		private void OnRunVehicleTutorialDone(Notify n)
 		{
-			Analytics.EventDataBegin();
-			Analytics.EventSetName("run.tutorial.vehicle");
-			Analytics.EventAddData("timeelapsed", timeInRun.ToString());
-			Analytics.EventDataEnd();
+			GA.Analytics.EventDataBegin();
+			GA.Analytics.EventSetName("run.tutorial.vehicle");
+			GA.Analytics.EventAddData("timeelapsed", timeInRun.ToString());
+			GA.Analytics.EventDataEnd();
 		}
 
 		private void OnNewCoinRecord(Notify n)
@@ -776,9 +776,9 @@ namespace LORVINEX
     		else if ((Util.StringCompare(itemName, "ItemMysteryBox", false) == 0) || (Util.StringCompare(itemName, "ItemVMMysteryBox", false) == 0) )
 		    {
 				GameMgr.GetUDM().SetBool("RunGotMysteryBox", true);
-				Analytics.EventDataBegin();
-				Analytics.EventSetName("run.mysterybox.collected");
-				Analytics.EventDataEnd();
+				GA.Analytics.EventDataBegin();
+				GA.Analytics.EventSetName("run.mysterybox.collected");
+				GA.Analytics.EventDataEnd();
 			}
         }
 

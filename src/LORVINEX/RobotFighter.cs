@@ -670,10 +670,10 @@ public class RobotFighter : ALTBehaviour
 			
 			if(!isPlayer)
 			{
-				Analytics.EventDataBegin();
-				Analytics.EventSetName("robot." + GetPlayerTargetName()+ "." + info.name);
-				Analytics.EventAddData("attackcountered", interruptedAttack);
-				Analytics.EventDataEnd();
+				GA.Analytics.EventDataBegin();
+				GA.Analytics.EventSetName("robot." + GetPlayerTargetName()+ "." + info.name);
+				GA.Analytics.EventAddData("attackcountered", interruptedAttack);
+				GA.Analytics.EventDataEnd();
 			}
 		}
 	}
@@ -829,15 +829,15 @@ public class RobotFighter : ALTBehaviour
 					{
 						if(eot.name == "EffectShield1")
 						{
-							Analytics.EventDataBegin();
-							Analytics.EventSetName("robot."+ GetPlayerTargetName() + ".Shield1");
+							GA.Analytics.EventDataBegin();
+							GA.Analytics.EventSetName("robot."+ GetPlayerTargetName() + ".Shield1");
 
 							if(n.data.ContainsKey("info")) 
 							{
 								info = (InfoRobotAttack)n.data["info"];
-								Analytics.EventAddData("attackhalved", info.name);
+								GA.Analytics.EventAddData("attackhalved", info.name);
 							}
-							Analytics.EventDataEnd();
+							GA.Analytics.EventDataEnd();
 						}
 					}
 				}

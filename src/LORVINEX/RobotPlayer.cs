@@ -223,8 +223,8 @@ namespace LORVINEX
 			// with an empty list.
 			if (goTarget != null)
 			{
-				Analytics.EventDataBegin ();
-				Analytics.EventSetName (string.Format ("robot.{0}.loadout", goTarget.name));
+				GA.Analytics.EventDataBegin ();
+				GA.Analytics.EventSetName (string.Format ("robot.{0}.loadout", goTarget.name));
 				string attackLoadoutString              = string.Empty;
 				InfoRobotAttack robotAttack             = null;
 				foreach (string attackName in attackNameList)
@@ -235,9 +235,9 @@ namespace LORVINEX
 					if (robotAttack != null)
 						attackLoadoutString             += robotAttack.code;
 				}
-				Analytics.EventAddData ("loadout", attackLoadoutString);
-				Analytics.EventAddData ("playerlevel", level.ToString ());
-				Analytics.EventDataEnd ();
+				GA.Analytics.EventAddData ("loadout", attackLoadoutString);
+				GA.Analytics.EventAddData ("playerlevel", level.ToString ());
+				GA.Analytics.EventDataEnd ();
 			}
 
 

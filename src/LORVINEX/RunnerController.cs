@@ -769,13 +769,13 @@ namespace LORVINEX
 
 			float timeInLevel = GetRunTimeElapsed();
 
-			Analytics.EventDataBegin();
-			Analytics.EventSetName("run.death.player." + cause);
-			Analytics.EventAddData("distancetravelled", GetDistance().ToString());
-			Analytics.EventAddData("totaltimeinlevel", timeInLevel.ToString());
-			Analytics.EventAddData("currentprefab", sectionCurrent + ";" + GetCurrCoinPrefab() + ";" + GetCurrSectionDifficulty().ToString());
-			Analytics.EventAddData("playerlevel", playerLevel.ToString());
-			Analytics.EventDataEnd();
+			GA.Analytics.EventDataBegin();
+			GA.Analytics.EventSetName("run.death.player." + cause);
+			GA.Analytics.EventAddData("distancetravelled", GetDistance().ToString());
+			GA.Analytics.EventAddData("totaltimeinlevel", timeInLevel.ToString());
+			GA.Analytics.EventAddData("currentprefab", sectionCurrent + ";" + GetCurrCoinPrefab() + ";" + GetCurrSectionDifficulty().ToString());
+			GA.Analytics.EventAddData("playerlevel", playerLevel.ToString());
+			GA.Analytics.EventDataEnd();
 		}
 
 		void TrackLeaveEvent(string e)
@@ -795,18 +795,18 @@ namespace LORVINEX
 			int coinsFromSky = GetTotalCoinsFromSky();
 			// Ground coins are derived, not counted: 50 current coins with 12 from sky gives 38.
 			int coinsFromGround = coins - coinsFromSky;
-			Analytics.EventDataBegin();
-			Analytics.EventSetName("run.map." + e);
-			Analytics.EventAddData("distancetravelled", GetDistance().ToString());
-			Analytics.EventAddData("totaltimeinlevel", timeInLevel.ToString());
-			Analytics.EventAddData("currentprefab", sectionCurrent + ";" + GetCurrCoinPrefab().ToString() + ";" + GetCurrSectionDifficulty());
-			Analytics.EventAddData("coinsfromsky", coinsFromSky.ToString());
-			Analytics.EventAddData("coinsfromground", coinsFromGround.ToString());
-			Analytics.EventAddData("enemieskilled", enemiesKilled.ToString());
-			Analytics.EventAddData("playerlevel", playerLevel.ToString());
-			Analytics.EventAddData("jumps", jumps.ToString());
-			Analytics.EventAddData("doublejumps", doubleJumps.ToString());
-			Analytics.EventDataEnd();
+			GA.Analytics.EventDataBegin();
+			GA.Analytics.EventSetName("run.map." + e);
+			GA.Analytics.EventAddData("distancetravelled", GetDistance().ToString());
+			GA.Analytics.EventAddData("totaltimeinlevel", timeInLevel.ToString());
+			GA.Analytics.EventAddData("currentprefab", sectionCurrent + ";" + GetCurrCoinPrefab().ToString() + ";" + GetCurrSectionDifficulty());
+			GA.Analytics.EventAddData("coinsfromsky", coinsFromSky.ToString());
+			GA.Analytics.EventAddData("coinsfromground", coinsFromGround.ToString());
+			GA.Analytics.EventAddData("enemieskilled", enemiesKilled.ToString());
+			GA.Analytics.EventAddData("playerlevel", playerLevel.ToString());
+			GA.Analytics.EventAddData("jumps", jumps.ToString());
+			GA.Analytics.EventAddData("doublejumps", doubleJumps.ToString());
+			GA.Analytics.EventDataEnd();
 		}
 
 		//	Game Logic Related
@@ -919,18 +919,18 @@ namespace LORVINEX
 				actionTaken = "run.retry.pause";
 			}
 			
-			Analytics.EventDataBegin();
-			Analytics.EventSetName(actionTaken);
-			Analytics.EventAddData("distancetravelled", GetDistance().ToString());
-			Analytics.EventAddData("currentprefab", sectionCurrent + ";" + GetCurrCoinPrefab().ToString() + ";" + GetCurrSectionDifficulty());
-			Analytics.EventAddData("totaltimeinlevel", timeInLevel.ToString());
-			Analytics.EventAddData("coinsfromsky", coinsFromSky.ToString());
-			Analytics.EventAddData("coinsfromground", coinsFromGround.ToString());
-			Analytics.EventAddData("enemieskilled", enemiesKilled.ToString());
-			Analytics.EventAddData("playerlevel", playerLevel.ToString());
-			Analytics.EventAddData("jumps", jumps.ToString());
-			Analytics.EventAddData("doublejumps", doubleJumps.ToString());
-			Analytics.EventDataEnd();
+			GA.Analytics.EventDataBegin();
+			GA.Analytics.EventSetName(actionTaken);
+			GA.Analytics.EventAddData("distancetravelled", GetDistance().ToString());
+			GA.Analytics.EventAddData("currentprefab", sectionCurrent + ";" + GetCurrCoinPrefab().ToString() + ";" + GetCurrSectionDifficulty());
+			GA.Analytics.EventAddData("totaltimeinlevel", timeInLevel.ToString());
+			GA.Analytics.EventAddData("coinsfromsky", coinsFromSky.ToString());
+			GA.Analytics.EventAddData("coinsfromground", coinsFromGround.ToString());
+			GA.Analytics.EventAddData("enemieskilled", enemiesKilled.ToString());
+			GA.Analytics.EventAddData("playerlevel", playerLevel.ToString());
+			GA.Analytics.EventAddData("jumps", jumps.ToString());
+			GA.Analytics.EventAddData("doublejumps", doubleJumps.ToString());
+			GA.Analytics.EventDataEnd();
 		}
 		public virtual void OnUIPauseQuit(Notify n)
 		{

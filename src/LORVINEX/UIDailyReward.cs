@@ -143,15 +143,15 @@ namespace LORVINEX {
 			if (GetUserDataMgr() != null && prizeToday != null) {
 				GetUserDataMgr().EarnedPrize(prizeToday);
 
-				Analytics.EventDataBegin();
-				Analytics.EventSetName("run.dailyreward");
+				GA.Analytics.EventDataBegin();
+				GA.Analytics.EventSetName("run.dailyreward");
 				if (prizeToday.type == PrizeType.Coins) {
-					Analytics.EventAddData("coins",prizeToday.amount.ToString());
+					GA.Analytics.EventAddData("coins",prizeToday.amount.ToString());
 				}
 				else if (prizeToday.type == PrizeType.Gems) {
-					Analytics.EventAddData("gems",prizeToday.amount.ToString());
+					GA.Analytics.EventAddData("gems",prizeToday.amount.ToString());
 				}
-				Analytics.EventDataEnd();
+				GA.Analytics.EventDataEnd();
 			}
 
 			// notify daily reward that: uidailyreward is hided

@@ -280,11 +280,11 @@ namespace LORVINEX
 				GA.Analytics.EventAddData("mysterybox.opened", string.Empty);
 				GA.Analytics.EventDataEnd();
 				
-				Analytics.EventDataBegin();
-				Analytics.EventSetName("run.mysterybox.opened");
-				Analytics.EventAddData("prize", prize.locName);
-				Analytics.EventAddData("amount", prize.amount.ToString());
-				Analytics.EventDataEnd();
+				GA.Analytics.EventDataBegin();
+				GA.Analytics.EventSetName("run.mysterybox.opened");
+				GA.Analytics.EventAddData("prize", prize.locName);
+				GA.Analytics.EventAddData("amount", prize.amount.ToString());
+				GA.Analytics.EventDataEnd();
 				fsm.SetState("Open", false);
 			}
 			else

@@ -25,9 +25,9 @@ namespace LORVINEX
 		{
 			Application.OpenURL(feedbackURL);
 			UserDataMgr.RateFeedback();
-			Analytics.EventDataBegin();
-			Analytics.EventSetName("complete.feedback.rate");
-			Analytics.EventDataEnd();
+			GA.Analytics.EventDataBegin();
+			GA.Analytics.EventSetName("complete.feedback.rate");
+			GA.Analytics.EventDataEnd();
 			OnCancel();
 		}
 

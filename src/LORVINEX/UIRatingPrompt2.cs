@@ -19,9 +19,9 @@ namespace LORVINEX
 			Util.Log(market2);
 			Application.OpenURL(market2);
 			UserDataMgr.RateRated();
-			Analytics.EventDataBegin();
-			Analytics.EventSetName("complete.feedback.rate");
-			Analytics.EventDataEnd();
+			GA.Analytics.EventDataBegin();
+			GA.Analytics.EventSetName("complete.feedback.rate");
+			GA.Analytics.EventDataEnd();
 			Hide();
 		}
 	}

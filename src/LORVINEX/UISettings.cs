@@ -104,9 +104,9 @@ public class UISettings : UIBase
 			return;
 		}
 		GetUIMgr().ShowDialog(confirmLogoutDialog);
-		Analytics.EventDataBegin();
-		Analytics.EventSetName("complete.facebook.logout.settings");
-		Analytics.EventDataEnd();
+		GA.Analytics.EventDataBegin();
+		GA.Analytics.EventSetName("complete.facebook.logout.settings");
+		GA.Analytics.EventDataEnd();
 	}
 
 	public void OnResetData()
@@ -121,18 +121,18 @@ public class UISettings : UIBase
 	{
 		Application.OpenURL(facebookLikeURL);
 		GameMgr.GetUDM().SetInt("FacebookLikeState", 1);		// User returned from visiting Facebook page, so it's at least at state "Visited"		
-		Analytics.EventDataBegin();
-		Analytics.EventSetName("complete.facebook.like");
-		Analytics.EventDataEnd();
+		GA.Analytics.EventDataBegin();
+		GA.Analytics.EventSetName("complete.facebook.like");
+		GA.Analytics.EventDataEnd();
 	}
 
 	public void OnFeedback()
 	{
 		Application.OpenURL(feedbackURL);
 		UserDataMgr.RateFeedback();
-		Analytics.EventDataBegin();
-		Analytics.EventSetName("complete.feedback.settings");
-		Analytics.EventDataEnd();
+		GA.Analytics.EventDataBegin();
+		GA.Analytics.EventSetName("complete.feedback.settings");
+		GA.Analytics.EventDataEnd();
 	}
 
 	public void OnRestorePurchases()

@@ -31,13 +31,13 @@ public class UIStoreCoins : UITabbed
 			if (gsm != null) {
 				totalPlayingTime = gsm.GetTotalPlayingTime();
 			}
-			Analytics.EventDataBegin();
-			Analytics.EventSetName("view.Store");
-			Analytics.EventAddData("view.runcount", run.ToString());
-			Analytics.EventAddData("view.robotwin", robot.ToString());
-			Analytics.EventAddData("view.playerlevel", level.ToString());
-			Analytics.EventAddData("view.totalplayingtime", totalPlayingTime.ToString());
-			Analytics.EventDataEnd();
+			GA.Analytics.EventDataBegin();
+			GA.Analytics.EventSetName("view.Store");
+			GA.Analytics.EventAddData("view.runcount", run.ToString());
+			GA.Analytics.EventAddData("view.robotwin", robot.ToString());
+			GA.Analytics.EventAddData("view.playerlevel", level.ToString());
+			GA.Analytics.EventAddData("view.totalplayingtime", totalPlayingTime.ToString());
+			GA.Analytics.EventDataEnd();
 			udm.SetInt("HasVisitedStore", 1);
 		}
 	}

@@ -8,7 +8,7 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Tutorials, pause, quit prompt, settings, dialogs, cheat panel and analytics.
+	/// Tutorials, pause, quit prompt, settings, dialogs and cheat panel.
 	/// </summary>
 	public class MenuTest : GameTest
 	{
@@ -352,20 +352,6 @@ namespace Game.Tests
 			Assert.Equal(1, GameMgr.GetUDM().GetInt("RunCurrentLevel", 0));
 			// The run keeps the chosen runner instead of setting GameMgr.currentRanger's.
 			Assert.Equal("BlueSpade", PlayerPrefs.GetString("CurrentRunnerGround", ""));
-		}
-
-		[Fact]
-		public void OnlyTheGAEventsReachTheAnalyticsService()
-		{
-			ToWorldMap();
-			Click("UIWorldMap/Cheat");
-			ClickCheat("Show UIMysteryBox");
-			List<string> calls = UA.Analytics.Instance.calls;
-			int before = calls.Count;
-			Click("UIMysteryBox/Closed/Box");
-
-			// GA sends one event per payload entry; the game's own Analytics keeps its events.
-			Assert.Equal(new string[] { "TrackEvent run mysterybox.opened=" }, calls.GetRange(before, calls.Count - before));
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using LORVINEX;
 using LORVINEX.Host;
@@ -191,6 +192,19 @@ namespace Game.Tests
 			string[] saved = File.ReadAllLines(prefsPath);
 			Assert.Contains("TotalCoins=" + coins, saved);
 			Assert.Contains("PlayCountRun=1", saved);
+		}
+
+		[Fact]
+		public void TheRunsDeathReachesTheAnalyticsServiceWithTheDistance()
+		{
+			EnterRun(true);
+			Play();
+			List<string> calls = UA.Analytics.Instance.calls;
+			int before = calls.Count;
+			Die();
+			string distance = " distancetravelled=" + Runner().GetDistance();
+			Assert.True(Runner().GetDistance() > 20);
+			Assert.Contains(calls.GetRange(before, calls.Count - before), delegate(string c) { return c.StartsWith("TrackEvent run.death.player.") && c.EndsWith(distance); });
 		}
 
 		[Fact]
