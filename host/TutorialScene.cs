@@ -1,5 +1,5 @@
-// The tutorials of the first run and the first fight: their holders and steps, registered with the
-// TutorialMgr, and the run scene's triggers (pause-and-settings issue).
+// The tutorials of the first run and the first fight: their holders (each registers itself with the
+// TutorialMgr) and steps, and the run scene's triggers (pause-and-settings issue).
 using UnityEngine;
 
 namespace LORVINEX.Host
@@ -12,12 +12,11 @@ namespace LORVINEX.Host
 		/// </summary>
 		public static void BuildRobot(GameMgr game)
 		{
-			GameObject holder = Make.Child(null, "_DataRobotTutorial");
+			GameObject holder = Make.Child<TutorialHolder>(null, "_DataRobotTutorial").gameObject;
 			InfoTutorialStep attack = Step(holder, "TapAttack", "Tutorial/Robot_Attack", "TutorialRobotDone");
 			attack.onlyActiveUIWidgets = "Attack1";
 			attack.waitForNotify = NotifyType.RobotAttackSelected;
 			Step(holder, "KeepFighting", "Tutorial/Robot_Fight", "TutorialRobotDone").waitForSeconds = 3f;
-			game.GetTutorialMgr().RegisterTutorialHolder(holder);
 		}
 
 		/// <summary>
@@ -27,7 +26,7 @@ namespace LORVINEX.Host
 		/// </summary>
 		public static void BuildRun(GameObject mode)
 		{
-			GameObject holder = Make.Child(mode, "_DataRunTutorial");
+			GameObject holder = Make.Child<TutorialHolder>(mode, "_DataRunTutorial").gameObject;
 			InfoTutorialStep jump = Step(holder, "Jump", "Tutorial/Run_Jump", "TutorialRunDone");
 			jump.uiGroup = "Tap";
 			jump.uiLabel2 = "Tutorial/Run_Tap";
@@ -37,7 +36,6 @@ namespace LORVINEX.Host
 			InfoTutorialStep done = Step(holder, "Done", "Tutorial/Run_Done", "TutorialRunDone");
 			done.waitForSeconds = 2f;
 			done.sendNotifTypeOnDone = NotifyType.RunGroundTutorialDone;
-			GameMgr.Instance.GetTutorialMgr().RegisterTutorialHolder(holder);
 
 			// 20 wide like the run's sections, on its own ground.
 			GameObject section = Make.Child(mode, "SectionTutorial00");
