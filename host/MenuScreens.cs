@@ -73,6 +73,7 @@ namespace LORVINEX.Host
 			debug.prefName = "EnableDebugDisplay";
 			debug.go = PrefsLabel(debug.gameObject, "Info", PrefsTypes.PlayCount, "Plays ").gameObject;
 			debug.go.AddComponent<DisableOnGold>();
+			Make.Label(debug.gameObject, "Goals", "").gameObject.AddComponent<GoalsDebugUpdater>();
 
 			return Make.Child<GlobeController>(map, "Globe");
 		}
