@@ -11,13 +11,13 @@ public class UIStoreCoins : UITabbed
 	public InfoClip			coinsCountUp;
 	private int				coinTweenCounter;
 	private int				coinPrev;
+	private int				coinEnd;
 
 	public UIStoreCoins() { }
 	
 	void OnEnable()
 	{
-		// The analytics below are sent on each enable while "HasVisitedStore" stays 0; nothing
-		// here sets it.
+		// The analytics below are sent on the first visit only; "HasVisitedStore" is set once they are.
 		int visited = GameMgr.GetUDM().GetInt("HasVisitedStore", 0);
 		if (visited == 0) {		//if first time to visit Store, report analytics for data
 			UserDataMgr udm = GameMgr.GetUDM();		
@@ -31,18 +31,26 @@ public class UIStoreCoins : UITabbed
 			if (gsm != null) {
 				totalPlayingTime = gsm.GetTotalPlayingTime();
 			}
-			Analytics.EventDataBegin();
-			Analytics.EventSetName("view.Store");
-			Analytics.EventAddData("view.runcount", run.ToString());
-			Analytics.EventAddData("view.robotwin", robot.ToString());
-			Analytics.EventAddData("view.playerlevel", level.ToString());
-			Analytics.EventAddData("view.totalplayingtime", totalPlayingTime.ToString());
-			Analytics.EventDataEnd();
+			GA.Analytics.EventDataBegin();
+			GA.Analytics.EventSetName("view.Store");
+			GA.Analytics.EventAddData("view.runcount", run.ToString());
+			GA.Analytics.EventAddData("view.robotwin", robot.ToString());
+			GA.Analytics.EventAddData("view.playerlevel", level.ToString());
+			GA.Analytics.EventAddData("view.totalplayingtime", totalPlayingTime.ToString());
+			GA.Analytics.EventDataEnd();
+			udm.SetInt("HasVisitedStore", 1);
 		}
 	}
 
+	// Closing the store ends the count-up: the tween stops and the bought total is written.
 	void OnDisable()
-	{	}
+	{
+		iTween.Stop(gameObject);
+		if (coinPrev != coinEnd) {
+			coinPrev = coinEnd;
+			GameMgr.GetUDM().SetInt("TotalCoins", coinEnd);
+		}
+	}
 
 	public void OnBuy(string iapID)
 	{
@@ -98,6 +106,7 @@ public class UIStoreCoins : UITabbed
 		iTween.ValueTo(gameObject, h);
 		// Seeds the dedupe so the first callback at the start value does not write or play sound.
 		coinPrev = start;
+		coinEnd = end;
 	}
 
 	/// <summary>
