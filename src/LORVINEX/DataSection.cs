@@ -63,9 +63,11 @@ namespace LORVINEX
 			lastUsedEnd += distance;
 		}
 
+		// A position behind the end of the last placement is a restarted generator's (after a plane
+		// switch): that placement went with the restart.
 		public bool CanUse(float posX)
 		{
-			return !used || (posX - lastUsedEnd) >= reuseDistance;
+			return !used || posX < lastUsedEnd || (posX - lastUsedEnd) >= reuseDistance;
 		}
 
 		// posX is the section's left edge; its width is the BoxCollider2D's, as GenerateSectionNew places it
