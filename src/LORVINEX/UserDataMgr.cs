@@ -339,6 +339,7 @@ namespace LORVINEX
 			SetInt(PrefsTypes.CurrentCoins, 0);
 			SetInt(PrefsTypes.CurrentEnemyKill, 0);
 			SetInt(PrefsTypes.CurrentPerfectGroup, 0);
+			SetInt(PrefsTypes.RunPlayerDistance, 0);
 		}
 
 		public bool UseCoins(int amount)
@@ -481,7 +482,13 @@ namespace LORVINEX
 			{
 				return;
 			}
-			int distance = rc.GetTotalTravelDistance();
+			// The run's distance is that of its ground and sky runners together.
+			int distance = 0;
+			PlayableGameState state = (PlayableGameState)GameMgr.Instance.GetGameStateMgr().GetCurrentState();
+			foreach (RunnerController runner in state.GetRootGO().GetComponentsInChildren<RunnerController>(true))
+			{
+				distance += runner.GetTotalTravelDistance();
+			}
 			SetInt(PrefsTypes.RunPlayerDistance, distance);
 			if (distance > GetInt(PrefsTypes.HighScoreDistance, 0))
 			{
