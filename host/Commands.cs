@@ -208,7 +208,7 @@ namespace LORVINEX.Host
 		}
 
 		/// <summary>
-		/// The active screens under "UI Root" and the text of their active labels.
+		/// The active screens under "UI Root", the text of their active labels and floating texts.
 		/// </summary>
 		public void PrintUI()
 		{
@@ -230,6 +230,13 @@ namespace LORVINEX.Host
 					if (!string.IsNullOrEmpty(label.text))
 					{
 						output.WriteLine("  " + label.name + ": " + label.text);
+					}
+				}
+				foreach (HUDText hud in screen.GetComponentsInChildren<HUDText>(false))
+				{
+					foreach (HUDText.Entry entry in hud.entries)
+					{
+						output.WriteLine("  " + hud.name + ": " + entry.text);
 					}
 				}
 				foreach (UIButton button in screen.GetComponentsInChildren<UIButton>(false))

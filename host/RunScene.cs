@@ -11,6 +11,10 @@ namespace LORVINEX.Host
 			PrefsLabel(hud.gameObject, "Coins", PrefsTypes.CurrentCoins, "(c)");
 			PrefsLabel(hud.gameObject, "Distance", PrefsTypes.RunPlayerDistance, "m");
 			Make.Button(hud.gameObject, "Pause", hud, "OnPause");
+			hud.hudText = Make.Child<HUDText>(hud.gameObject, "FloatingText");
+			hud.tutorialLabel = Make.Label(hud.gameObject, "TutorialText", "");
+			hud.powerUpLabel = Make.Label(hud.gameObject, "PowerUp", "");
+			hud.goalLabel = Make.Label(hud.gameObject, "Goal", "");
 
 			UITapToStart tap = Make.Panel<UITapToStart>(uiRoot, "UITapToStart");
 			Make.Label(tap.gameObject, "Label", "Tap to start");

@@ -11,5 +11,10 @@ namespace UnityEngine
 			}
 			return value > max ? max : value;
 		}
+
+		public static int CeilToInt(float f)
+		{
+			return (int)System.Math.Ceiling(f);
+		}
 	}
 }

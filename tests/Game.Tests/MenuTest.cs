@@ -119,9 +119,7 @@ namespace Game.Tests
 		[Fact]
 		public void FirstRunWalksThroughItsTutorialThenShowsTheLoadout()
 		{
-			List<string> texts = new List<string>();
 			ToWorldMap();
-			GameMgr.Instance.GetNotifyMgr().AddListener(NotifyType.RunTutorialText, delegate(Notify n) { texts.Add((string)n.data["name"]); });
 			commands.Run("send UI Root/UIWorldMap OnRun 0");
 			Seconds(3);
 			Assert.True(IsShown("UITapToStart"));
@@ -133,9 +131,11 @@ namespace Game.Tests
 			Assert.Equal(0f, Time.timeScale);
 			commands.Run("tap");
 			Assert.Equal(1f, Time.timeScale);
+			// The HUD shows the section's text, then the next section clears it.
+			WaitFor(delegate() { return Text("UIHUD/TutorialText") == "Tutorial/Run_Section"; });
 			WaitFor(delegate() { return Active("UITutorial/Box/Label1") && Text("UITutorial/Box/Label1") == "Tutorial/Run_Done"; });
 			WaitFor(delegate() { return !IsShown("UITutorial"); });
-			Assert.Contains("Tutorial/Run_Section", texts);
+			WaitFor(delegate() { return Text("UIHUD/TutorialText") == ""; });
 			WaitFor(delegate() { return GameMgr.GetUDM().GetInt("TutorialRunDone", 0) == 1; });
 
 			Click("UIHUD/Pause");

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using LORVINEX;
 using LORVINEX.Host;
@@ -29,16 +30,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void RunCollectsCoinsTakesPowerUpJumpsOnEnemyAndDies()
+		public void RunCollectsCoinsTakesPowerUpJumpsOnEnemyAndDiesAsTheHUDShows()
 		{
+			UserDataMgr udm = GameMgr.GetUDM();
+			// The last run's distance, still saved.
+			udm.SetInt(PrefsTypes.RunPlayerDistance, 50);
 			EnterRun(true);
 			Play();
+			Assert.Equal("0m", Label("UIHUD/Distance"));
 			RunUntil(delegate { return Runner().transform.position.x > 22f; }, 10f);
-			UserDataMgr udm = GameMgr.GetUDM();
 			// Seven coins of 10 and the group's bonus of 20
 			Assert.True(udm.GetInt(PrefsTypes.CurrentCoins) >= 90);
 			Assert.Equal(1, udm.GetInt(PrefsTypes.CurrentPerfectGroup));
 			Assert.True(Runner().transform.Find("Magnet").GetComponent<BoxCollider2D>().enabled);
+			Assert.Matches("^Magnet (9|10)s$", Label("UIHUD/PowerUp"));
 
 			Enemy enemy = EnemyAhead("GroupGround");
 			RunUntil(delegate { return enemy.transform.position.x - Runner().transform.position.x < 2.5f; }, 5f);
@@ -47,6 +52,11 @@ namespace Game.Tests
 			Assert.Equal(1, udm.GetInt(PrefsTypes.CurrentEnemyKill));
 			Assert.Equal(1, Run().GetJumps());
 			Assert.False(Runner().IsDying() || Runner().IsDead());
+			List<string> floating = Commands.FindPath("UI Root/UIHUD/FloatingText").GetComponent<HUDText>().entries.ConvertAll(delegate(HUDText.Entry e) { return e.text; });
+			Assert.Contains("UIRun/Perfect", floating);
+			Assert.Contains("+25(c)", floating);
+			// The first goal: 100 coins.
+			Assert.Equal("Collect 100 coins", Label("UIHUD/Goal"));
 
 			Die();
 			Assert.True(Runner().IsDead());
@@ -265,6 +275,11 @@ namespace Game.Tests
 			{
 				Commands.Frames(1);
 			}
+		}
+
+		private static string Label(string path)
+		{
+			return Commands.FindPath("UI Root/" + path).GetComponent<UILabel>().text;
 		}
 
 		private static GSRun Run()
