@@ -142,6 +142,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TwoTripsToTheSkyKeepSectionsComingAndCountInTheDistance()
+		{
+			EnterRun(true);
+			Play();
+			commands.Run("key V");
+			Seconds(3);
+			commands.Run("key R");
+			Seconds(0.5f);
+			commands.Run("key V");
+			EnemyAhead("GroupSky");
+			// The vehicle's death takes the runner back to the ground, where sections come until it dies.
+			RunUntil(delegate { return Runner().GetRunnerPlane() == RunnerPlane.Ground; }, 20f);
+			EnemyAhead("GroupGround");
+			Die();
+			// The HUD's distance is the whole way, on both planes (a plane switch can drop the metre
+			// being crossed).
+			int x = (int)Runner().transform.position.x;
+			Assert.InRange(int.Parse(Label("UIHUD/Distance").TrimEnd('m')), x - 4, x);
+		}
+
+		[Fact]
 		public void ReviveIsRefusedWithTooFewGemsThenPaid()
 		{
 			EnterRun(true);
