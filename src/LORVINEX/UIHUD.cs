@@ -42,6 +42,16 @@ namespace LORVINEX
 			}
 		}
 
+		// Each run (and each go after a revive) starts without the texts shown before.
+		public override void Show(Hashtable param)
+		{
+			base.Show(param);
+			tutorialLabel.text = string.Empty;
+			powerUpLabel.text = string.Empty;
+			goalLabel.text = string.Empty;
+			powerUpName = string.Empty;
+		}
+
 		void Update()
 		{
 			if (powerUpName == string.Empty)
