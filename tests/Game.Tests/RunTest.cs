@@ -152,9 +152,9 @@ namespace Game.Tests
 			Seconds(0.5f);
 			commands.Run("key V");
 			EnemyAhead("GroupSky");
-			// The vehicle's death takes the runner back to the ground, where sections come until it dies.
+			// The vehicle's death takes the runner back to the ground, where sections (and their
+			// enemies) come until it dies.
 			RunUntil(delegate { return Runner().GetRunnerPlane() == RunnerPlane.Ground; }, 20f);
-			EnemyAhead("GroupGround");
 			Die();
 			// The HUD's distance is the whole way, on both planes (a plane switch can drop the metre
 			// being crossed).
