@@ -30,16 +30,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void RunCollectsCoinsTakesPowerUpJumpsOnEnemyAndDies()
+		public void RunCollectsCoinsTakesPowerUpJumpsOnEnemyAndDiesAsTheHUDShows()
 		{
+			UserDataMgr udm = GameMgr.GetUDM();
+			// The last run's distance, still saved.
+			udm.SetInt(PrefsTypes.RunPlayerDistance, 50);
 			EnterRun(true);
 			Play();
+			Assert.Equal("0m", Label("UIHUD/Distance"));
 			RunUntil(delegate { return Runner().transform.position.x > 22f; }, 10f);
-			UserDataMgr udm = GameMgr.GetUDM();
 			// Seven coins of 10 and the group's bonus of 20
 			Assert.True(udm.GetInt(PrefsTypes.CurrentCoins) >= 90);
 			Assert.Equal(1, udm.GetInt(PrefsTypes.CurrentPerfectGroup));
 			Assert.True(Runner().transform.Find("Magnet").GetComponent<BoxCollider2D>().enabled);
+			Assert.Matches("^Magnet (9|10)s$", Label("UIHUD/PowerUp"));
 
 			Enemy enemy = EnemyAhead("GroupGround");
 			RunUntil(delegate { return enemy.transform.position.x - Runner().transform.position.x < 2.5f; }, 5f);
@@ -48,6 +52,11 @@ namespace Game.Tests
 			Assert.Equal(1, udm.GetInt(PrefsTypes.CurrentEnemyKill));
 			Assert.Equal(1, Run().GetJumps());
 			Assert.False(Runner().IsDying() || Runner().IsDead());
+			List<string> floating = Commands.FindPath("UI Root/UIHUD/FloatingText").GetComponent<HUDText>().entries.ConvertAll(delegate(HUDText.Entry e) { return e.text; });
+			Assert.Contains("UIRun/Perfect", floating);
+			Assert.Contains("+25(c)", floating);
+			// The first goal: 100 coins.
+			Assert.Equal("Collect 100 coins", Label("UIHUD/Goal"));
 
 			Die();
 			Assert.True(Runner().IsDead());
@@ -130,6 +139,27 @@ namespace Game.Tests
 			RunUntil(delegate { return Runner().GetRunnerPlane() == RunnerPlane.Ground; }, 20f);
 			Assert.Equal(RunnerPlane.Ground, Runner().GetRunnerPlane());
 			Assert.False(IsShown("UIRevive"));
+		}
+
+		[Fact]
+		public void TwoTripsToTheSkyKeepSectionsComingAndCountInTheDistance()
+		{
+			EnterRun(true);
+			Play();
+			commands.Run("key V");
+			Seconds(3);
+			commands.Run("key R");
+			Seconds(0.5f);
+			commands.Run("key V");
+			EnemyAhead("GroupSky");
+			// The vehicle's death takes the runner back to the ground, where sections (and their
+			// enemies) come until it dies.
+			RunUntil(delegate { return Runner().GetRunnerPlane() == RunnerPlane.Ground; }, 20f);
+			Die();
+			// The HUD's distance is the whole way, on both planes (a plane switch can drop the metre
+			// being crossed).
+			int x = (int)Runner().transform.position.x;
+			Assert.InRange(int.Parse(Label("UIHUD/Distance").TrimEnd('m')), x - 4, x);
 		}
 
 		[Fact]
@@ -312,6 +342,11 @@ namespace Game.Tests
 			{
 				Commands.Frames(1);
 			}
+		}
+
+		private static string Label(string path)
+		{
+			return Commands.FindPath("UI Root/" + path).GetComponent<UILabel>().text;
 		}
 
 		private static GSRun Run()
