@@ -285,6 +285,9 @@ namespace Game.Tests
 			Click("UIWebView/Back");
 			Assert.False(IsShown("UIWebView"));
 			Assert.True(IsShown("UISettings"));
+			// An event without data reaches the analytics service too.
+			Click("UISettings/Feedback");
+			Assert.Contains("TrackEvent complete.feedback.settings =", UA.Analytics.Instance.calls);
 		}
 
 		[Fact]
@@ -350,8 +353,11 @@ namespace Game.Tests
 			Seconds(3);
 			Assert.Equal("run", StateName());
 			Assert.Equal(1, GameMgr.GetUDM().GetInt("RunCurrentLevel", 0));
-			// The run keeps the chosen runner instead of setting GameMgr.currentRanger's.
+			// The run keeps the chosen runner instead of setting GameMgr.currentRanger's, and that
+			// runner, not the sky's, runs.
 			Assert.Equal("BlueSpade", PlayerPrefs.GetString("CurrentRunnerGround", ""));
+			commands.Run("tap");
+			Assert.IsType<RunnerGround>(((GSRun)GameMgr.Instance.GetGameStateMgr().GetCurrentState()).GetCurrentRunner());
 		}
 	}
 }

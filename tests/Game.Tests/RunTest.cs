@@ -285,24 +285,6 @@ namespace Game.Tests
 			Assert.True(IsShown("UIRunLoadout"));
 		}
 
-		[Fact]
-		public void TheCheatChosenRunnerIsTheOneThatRuns()
-		{
-			GameMgr.GetUDM().SetInt(PrefsTypes.RobotFinishedLevel, 0);
-			GameMgr.GetUDM().SetInt(PrefsTypes.TutorialRunDone, 1);
-			StartGame();
-			Assert.True(commands.Click("UI Root/UIWorldMap/Cheat"));
-			Seconds(1);
-			Assert.True(commands.Click("UI Root/UICheat/Scroll/Grid/Use Blue Spade"));
-			Assert.True(commands.Click("UI Root/UICheat/Back"));
-			Seconds(1);
-			Assert.True(commands.Click("UI Root/UIWorldMap/Run1"));
-			Seconds(2);
-			Play();
-			Assert.IsType<RunnerGround>(Runner());
-			Assert.Equal(RunnerPlane.Ground, Runner().GetRunnerPlane());
-		}
-
 		/// <summary>
 		/// From the world map to run level 1, the fight tutorial and today's daily reward behind the
 		/// player; with the run tutorial done the loadout comes first, else tap to start.

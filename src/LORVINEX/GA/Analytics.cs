@@ -79,9 +79,11 @@ namespace LORVINEX.GA
 
 			default:
 				// Each payload entry goes out as its own TrackEvent call under the same event
-				// name. For example, two keys produce two calls.
+				// name. For example, two keys produce two calls; an event without data, one.
 				foreach (KeyValuePair<string, string> keyVal in payload)
 					UA.Analytics.Instance.TrackEvent(eventName, keyVal.Key, keyVal.Value);
+				if (payload.Count == 0)
+					UA.Analytics.Instance.TrackEvent(eventName, string.Empty, string.Empty);
 				eventState = EventState.Ended;
 				break;
 			}
