@@ -110,6 +110,38 @@ namespace Game.Tests
 		}
 
 		/// <summary>
+		/// Taps every attack button (or none) until the fight's summary shows, and through the
+		/// comic shown on the way; returns that comic's name, or null.
+		/// </summary>
+		protected string FightUntilSummary(bool attack)
+		{
+			string comic = null;
+			for (int i = 0; i < 600 && !IsShown("UIRobotSummary"); i++)
+			{
+				if (attack && IsShown("UIHUDRobot"))
+				{
+					commands.Click("UI Root/UIHUDRobot/Attack1");
+					commands.Click("UI Root/UIHUDRobot/Attack2");
+				}
+				if (IsShown("UIComics"))
+				{
+					foreach (Transform t in Commands.FindPath("UI Root/UIComics").transform)
+					{
+						if (t.gameObject.activeSelf && t.name.StartsWith("Comics"))
+						{
+							comic = t.name;
+						}
+					}
+					commands.Run("tap");
+				}
+				Seconds(0.2f);
+			}
+			Seconds(0.5f);
+			Assert.True(IsShown("UIRobotSummary"));
+			return comic;
+		}
+
+		/// <summary>
 		/// Registers the number through the gate (opened as the world map does), verified when
 		/// asked with the code the server sent.
 		/// </summary>

@@ -186,17 +186,7 @@ namespace Game.Tests
 			commands.Click("UI Root/UIRobotLoadout/Equip");
 			Seconds(0.1f);
 			Assert.True(commands.Click("UI Root/UIRobotLoadout/Play"));
-			bool comic = false;
-			for (int i = 0; i < 600 && !IsShown("UIRobotSummary"); i++)
-			{
-				commands.Click("UI Root/UIHUDRobot/Attack1");
-				commands.Click("UI Root/UIHUDRobot/Attack2");
-				comic |= Commands.FindPath("UI Root/UIComics/Comics002") != null;
-				commands.Run("tap");
-				Seconds(0.2f);
-			}
-			Assert.True(comic);
-			Seconds(0.5f);
+			Assert.Equal("Comics002", FightUntilSummary(true));
 			Assert.True(commands.Click("UI Root/UIRobotSummary/Continue"));
 			Seconds(1);
 

@@ -239,32 +239,5 @@ namespace Game.Tests
 			Seconds(1);
 			Assert.True(IsShown("UIRobotLoadout"));
 		}
-
-		// Taps every attack button (or none) until the fight's summary shows, and through the comic
-		// shown on the way; returns that comic's name, or null.
-		private string FightUntilSummary(bool attack)
-		{
-			string comic = null;
-			for (int i = 0; i < 600 && !IsShown("UIRobotSummary"); i++)
-			{
-				if (attack && IsShown("UIHUDRobot"))
-				{
-					commands.Click("UI Root/UIHUDRobot/Attack1");
-					commands.Click("UI Root/UIHUDRobot/Attack2");
-				}
-				for (int c = 2; c <= 3 && IsShown("UIComics"); c++)
-				{
-					comic = Commands.FindPath("UI Root/UIComics/Comics00" + c) != null ? "Comics00" + c : comic;
-				}
-				if (IsShown("UIComics"))
-				{
-					commands.Run("tap");
-				}
-				Seconds(0.2f);
-			}
-			Seconds(0.5f);
-			Assert.True(IsShown("UIRobotSummary"));
-			return comic;
-		}
 	}
 }
