@@ -688,6 +688,7 @@ namespace LORVINEX
 			// A completed level shows its level-up (then a due daily reward) first; each posts
 			// UIRobotSummaryClicked again when done.
 			if (GetAchievementMgr ().IsLevelComplete (-1)) {
+				GetUIMgr ().HideUI ("UIRobotSummary");
 				GetUIMgr ().ShowUI ("UILevelUp");
 				return;
 			}

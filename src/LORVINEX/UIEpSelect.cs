@@ -16,6 +16,12 @@ namespace LORVINEX
 			{
 				return;
 			}
+			// The gate closes episodes as it closes the world map's levels.
+			if (UIWorldMap.IsGateHit())
+			{
+				GetUIMgr().ShowUI("UIGateSubscription_Lantevia");
+				return;
+			}
 			GetUIMgr().HideActiveUI();
 			GameMgr.GetUDM().SetInt("RunCurrentLevel", episode);
 			GetGameStateMgr().SetState("prerun");

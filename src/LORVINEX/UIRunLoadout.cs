@@ -14,6 +14,7 @@ namespace LORVINEX
 		public UIButton[] boostButtons;		// One for each boosts.itemSet entry, in order
 		public string notEnoughTitle = "Warning";
 		public string notEnoughText = "Not enough coins";
+		public string notEnoughGemsText = "Not enough gems";
 
 		private List<DataRunBoosts.Info> chosen = new List<DataRunBoosts.Info>();
 
@@ -45,7 +46,7 @@ namespace LORVINEX
 			bool paid = info.costCoins > 0 ? udm.UseCoins(info.costCoins) : udm.UseGems(info.costGems);
 			if (!paid)
 			{
-				GetUIMgr().ShowOKDialog(notEnoughTitle, notEnoughText, null);
+				GetUIMgr().ShowOKDialog(notEnoughTitle, info.costCoins > 0 ? notEnoughText : notEnoughGemsText, null);
 				return;
 			}
 			Util.Log("UIRunLoadout bought " + info.GetLocName());

@@ -125,7 +125,7 @@ namespace LORVINEX
 		}
 
 		// While the gate is hit, levels stay closed until the platform clears it (setAsSubscribed).
-		private bool IsGateHit()
+		public static bool IsGateHit()
 		{
 			return GameMgr.GetUDM().GetInt("LanteviaRegGateHit", 0) == 1;
 		}

@@ -148,6 +148,7 @@ namespace Game.Tests
 			Seconds(1);
 
 			Assert.True(IsShown("UILevelUp"));
+			Assert.False(IsShown("UIRobotSummary"));
 			Assert.Equal("robot", StateName());
 			Assert.StartsWith("Level up!", Commands.FindPath("UI Root/UILevelUp/GroupKey/Title").GetComponent<UILabel>().text);
 			Assert.Equal("400(c)", Commands.FindPath("UI Root/UILevelUp/GroupKey/CoinsAmount").GetComponent<UILabel>().text);

@@ -84,11 +84,15 @@ namespace Game.Tests
 			Assert.True(IsShown("UIRunLoadout"));
 			Assert.False(IsShown("UITapToStart"));
 			UserDataMgr udm = GameMgr.GetUDM();
-			commands.Run("click UI Root/UIRunLoadout/Boost0");
-			Assert.True(IsShown("UIDialog"));
+			foreach (string boost in new string[] { "Boost0:Not enough coins", "Boost2:Not enough gems" })
+			{
+				commands.Run("click UI Root/UIRunLoadout/" + boost.Split(':')[0]);
+				Assert.True(IsShown("UIDialog"));
+				Assert.Equal(boost.Split(':')[1], Commands.FindPath("UI Root/UIDialog/Body").GetComponent<UILabel>().text);
+				commands.Run("click UI Root/UIDialog/OK");
+				Seconds(1);
+			}
 			Assert.Equal(0, udm.GetInt(PrefsTypes.TotalCoins));
-			commands.Run("click UI Root/UIDialog/OK");
-			Seconds(1);
 
 			// The head start (200 coins) and the extra revive (3 gems)
 			udm.BoughtCoins(300);
@@ -271,12 +275,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void EpisodeSelectStartsTheChosenEpisode()
+		public void EpisodeSelectStartsTheChosenEpisodeOnlyPastTheGate()
 		{
 			GameMgr.GetUDM().SetInt(PrefsTypes.TutorialRunDone, 1);
+			GameMgr.GetUDM().SetInt("LanteviaRegGateHit", 1);
 			Boot();
 			Assert.True(commands.Click("UI Root/UIMainMenu/Episodes"));
 			Seconds(1);
+			string menuState = StateName();
+			Assert.True(commands.Click("UI Root/UIEpSelect/Episode0"));
+			Seconds(1);
+			Assert.Equal(menuState, StateName());
+			Assert.True(IsShown("UIGateSubscription_Lantevia"));
+
+			GameMgr.GetUDM().SetInt("LanteviaRegGateHit", 0);
 			Assert.True(commands.Click("UI Root/UIEpSelect/Episode1"));
 			Seconds(2);
 			Assert.Equal("run", StateName());
