@@ -84,14 +84,8 @@ namespace Game.Tests
 			Assert.True(IsShown("UIRunLoadout"));
 			Assert.False(IsShown("UITapToStart"));
 			UserDataMgr udm = GameMgr.GetUDM();
-			foreach (string boost in new string[] { "Boost0:Not enough coins", "Boost2:Not enough gems" })
-			{
-				commands.Run("click UI Root/UIRunLoadout/" + boost.Split(':')[0]);
-				Assert.True(IsShown("UIDialog"));
-				Assert.Equal(boost.Split(':')[1], Commands.FindPath("UI Root/UIDialog/Body").GetComponent<UILabel>().text);
-				commands.Run("click UI Root/UIDialog/OK");
-				Seconds(1);
-			}
+			BoostIsRefused("Boost0", "Not enough coins");
+			BoostIsRefused("Boost2", "Not enough gems");
 			Assert.Equal(0, udm.GetInt(PrefsTypes.TotalCoins));
 
 			// The head start (200 coins) and the extra revive (3 gems)
@@ -295,6 +289,16 @@ namespace Game.Tests
 			Assert.Equal(1, GameMgr.GetUDM().GetInt("RunCurrentLevel", 0));
 			Assert.False(IsShown("UIEpSelect"));
 			Assert.True(IsShown("UIRunLoadout"));
+		}
+
+		// Clicks a boost the player cannot pay for: a warning names what is short, and OK closes it.
+		private void BoostIsRefused(string boost, string warning)
+		{
+			commands.Run("click UI Root/UIRunLoadout/" + boost);
+			Assert.True(IsShown("UIDialog"));
+			Assert.Equal(warning, Commands.FindPath("UI Root/UIDialog/Body").GetComponent<UILabel>().text);
+			commands.Run("click UI Root/UIDialog/OK");
+			Seconds(1);
 		}
 
 		/// <summary>
