@@ -117,15 +117,10 @@ namespace LORVINEX
                         Debug.LogError("Found runner "+obj.GetCharName());
 
                         playerSet.Add(obj);
-                        // The first runner seen becomes the fallback, but it is added to playerSet
-                        // before the name checks. If it is not the chosen one, it is destroyed
-                        // just below while still referenced.
-                        if (defaultPlayer == null)
-                            defaultPlayer = obj.gameObject;
                         string charName = obj.GetCharName();
                         // Match on character name ignoring case. The chosen ground and sky runners
-                        // both stay alive for plane switching, and every other runner object is
-                        // destroyed.
+                        // both stay alive for plane switching. The first other runner is kept as the
+                        // fallback until the loop ends; every other runner object is destroyed.
                         if (string.Compare(charName, GroundRunner, System.StringComparison.OrdinalIgnoreCase) == 0)
                         {
                             goPlayer = obj.gameObject;
@@ -143,6 +138,10 @@ namespace LORVINEX
                             obj.gameObject.name = "RunnerJet";
                             obj.gameObject.SetActive(true);
                         }
+                        else if (defaultPlayer == null)
+                        {
+                            defaultPlayer = obj.gameObject;
+                        }
                         else
                         {
                             UnityEngine.Object.Destroy(obj.gameObject);
@@ -156,6 +155,10 @@ namespace LORVINEX
                     defaultPlayer.SetActive(true);
                     goPlayer = defaultPlayer;
                 }
+                else if (defaultPlayer != null)
+                {
+                    UnityEngine.Object.Destroy(defaultPlayer);
+                }
 
                 // initiate themes
 				themeName = string.Empty;
@@ -165,6 +168,7 @@ namespace LORVINEX
 				GameObject goData = GetRunDataObject(dataIndex);
                 if (goData == null)
                 {
+                    dataIndex = 0;
                     goData = GetRunDataObject(0);
                 }
                 

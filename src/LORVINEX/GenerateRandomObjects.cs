@@ -117,10 +117,13 @@ namespace LORVINEX
 			float camRight = Camera.main.transform.position.x + worldScreenWidth;
 
 			// Keeps generating until content reaches lookAheadX beyond the right edge of the
-			// camera. Each Generate call must advance nextPos.x, or this loop never ends.
+			// camera, or until a Generate call places nothing (no sprite to place).
 			while (camRight + lookAheadX > transform.position.x + nextPos.x)
 			{
+				float prevX = nextPos.x;
 				Generate();
+				if (nextPos.x <= prevX)
+					break;
 			}
 
 			for (int i = 0; i < activeList.Count; i++)

@@ -584,7 +584,7 @@ namespace LORVINEX
 
                         // Random.Range with ints excludes the upper bound, so last + 1 covers
                         // every index. A repeat of the previous index draws nothing this frame;
-                        // the next Update tries again.
+                        // the next Update tries again, still in this part.
                         int last = numRandom - 1;
                         int currIdx = Random.Range(0, last + 1);
                         if (numRandom == 1 || (prevSubPartIdx != currIdx && numRandom > 1))
@@ -603,6 +603,7 @@ namespace LORVINEX
 
                             return true;
                         }
+                        return false;
                     }
                 }
             }

@@ -100,13 +100,14 @@ namespace LORVINEX
 			Transform tGameMgr		= GameMgr.Instance.gameObject.transform;
 			GameObject[] goA		= GameObject.FindGameObjectsWithTag("Root");
 			// Children of each "Root" object are moved under the game manager before the root is
-			// destroyed, so they stay alive after the move.
+			// destroyed, so they stay alive after the move. Each move shifts the next child to
+			// index 0.
 			foreach(GameObject go in goA)
 			{
 				if(!go)
 					continue;
-				foreach(Transform t in go.transform)
-					t.parent		= tGameMgr;
+				while(go.transform.childCount > 0)
+					go.transform.GetChild(0).parent	= tGameMgr;
 				Destroy(go);
 			}
 

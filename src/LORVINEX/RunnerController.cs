@@ -329,12 +329,13 @@ namespace LORVINEX
 			bool hitTriggers = Physics2D.raycastsHitTriggers;
 			Physics2D.raycastsHitTriggers = true;
             // Results land in the fixed buffer of SECTION_RC_SIZE, so at most ten hits are seen.
-            // Slots past the hit count keep hits from earlier casts, and the foreach also reads
-            // those.
-            Physics2D.RaycastNonAlloc(transform.position, Vector2.up, sectionRCResult);
+            // Slots past the hit count keep hits from earlier casts, so only the first hitCount are
+            // read.
+            int hitCount = Physics2D.RaycastNonAlloc(transform.position, Vector2.up, sectionRCResult);
 
-			foreach (RaycastHit2D hit in sectionRCResult)
+			for (int i = 0; i < hitCount; i++)
 			{
+				RaycastHit2D hit = sectionRCResult[i];
 				if (hit && hit.collider && hit.collider.gameObject)
 				{
 					if (hit.collider.gameObject.CompareTag("Section"))
@@ -615,13 +616,12 @@ namespace LORVINEX
 				ah.PowerUpRemoved(powerUpName);
 			}
 
-			// Cleared before the log line below, so that log always prints an empty name.
+			Util.Log("ResetPowerUp " + powerUpName);
+
 			powerUpName = string.Empty;
 			powerUpTime = 0.0f;
 
 			powerUpGo = null;
-
-			Util.Log("ResetPowerUp " + powerUpName);
 
 			NotifyPowerUpChanged();
 		}

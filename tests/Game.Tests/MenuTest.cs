@@ -359,5 +359,23 @@ namespace Game.Tests
 			commands.Run("tap");
 			Assert.IsType<RunnerGround>(((GSRun)GameMgr.Instance.GetGameStateMgr().GetCurrentState()).GetCurrentRunner());
 		}
+
+		[Fact]
+		public void CheatPanelRunStateFallsBackToTheSceneFirstRunnerAndEpisode()
+		{
+			// A saved run level past the scene's episodes, and runners that the scene lacks.
+			GameMgr.GetUDM().SetInt("RunCurrentLevel", 7);
+			GameMgr.GetUDM().SetInt(PrefsTypes.TutorialRunDone, 1);
+			ToWorldMap();
+			Click("UIWorldMap/Cheat");
+			ClickCheat("Use Yellow Diamond");
+			ClickCheat("Use Tank");
+			ClickCheat("Run State");
+			Seconds(3);
+			Click("UIRunLoadout/Play");
+			Seconds(3);
+			// The first runner runs episode 0's sections and picks up their coins.
+			Assert.True(GameMgr.GetUDM().GetInt(PrefsTypes.CurrentCoins) > 0);
+		}
 	}
 }

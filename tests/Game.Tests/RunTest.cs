@@ -58,7 +58,13 @@ namespace Game.Tests
 			// The first goal: 100 coins.
 			Assert.Equal("Collect 100 coins", Label("UIHUD/Goal"));
 
+			// The magnet ends on the way, and the log names it.
+			StringWriter log = new StringWriter();
+			TextWriter console = Console.Out;
+			Console.SetOut(log);
 			Die();
+			Console.SetOut(console);
+			Assert.Contains("ResetPowerUp Magnet", log.ToString());
 			Assert.True(Runner().IsDead());
 			Assert.Equal(1, udm.GetInt("RunDeathCount"));
 		}
