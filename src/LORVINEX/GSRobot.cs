@@ -174,6 +174,9 @@ namespace LORVINEX
 
 			GetNotifyMgr ().RemoveListener (NotifyType.RobotAttackStart, OnAttackStart);
 			GetNotifyMgr ().RemoveListener (NotifyType.RobotAttackDone, OnAttackDone);
+			// A fight left before Finish (pause quit, the tutorial's end comic) still holds these.
+			GetNotifyMgr ().RemoveListener (NotifyType.RobotKaijuWin, OnKaijuWin);
+			GetNotifyMgr ().RemoveListener (NotifyType.RobotPlayerWin, OnPlayerWin);
 
 			/* Clear the current level playing */
 			GameMgr.GetUDM ().SetInt ("RobotCurrentLevel", -1);
@@ -248,6 +251,10 @@ namespace LORVINEX
 			Util.Log (this.GetType ().Name + "::" + System.Reflection.MethodInfo.GetCurrentMethod ().Name);
 
 			GetNotifyMgr ().AddListener (NotifyType.UIComicsClicked, OnUIComicsClicked);
+			// A retry mid-fight skips Finish, so Ready's win and loss listeners are dropped here
+			// before Ready adds them again.
+			GetNotifyMgr ().RemoveListener (NotifyType.RobotKaijuWin, OnKaijuWin);
+			GetNotifyMgr ().RemoveListener (NotifyType.RobotPlayerWin, OnPlayerWin);
 
 			GetUIMgr ().HideUI ("UIRunLoadoutTEMP");
 			GetUIMgr ().HideUI ("UIHUDRobot");
@@ -542,6 +549,7 @@ namespace LORVINEX
 			
 			/* Put a small delay before leaving to wait for animation completion */
 			delay.SetLimit (0.1f);
+			delay.Reset ();
 		}
 		
 		public void QuitUpdate ()

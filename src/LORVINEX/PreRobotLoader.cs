@@ -94,14 +94,15 @@ namespace LORVINEX
 
 			Transform tGameMgr		= GameMgr.Instance.gameObject.transform;
 			// Children of each "Root" object are moved under the game manager before the root is
-			// destroyed, so they stay alive after the move.
+			// destroyed, so they stay alive after the move. Each move shifts the next child to
+			// index 0.
 			GameObject[] goA		= GameObject.FindGameObjectsWithTag("Root");
 			foreach(GameObject go in goA)
 			{
 				if(!go)
 					continue;
-				foreach(Transform t in go.transform)
-					t.parent		= tGameMgr;
+				while(go.transform.childCount > 0)
+					go.transform.GetChild(0).parent	= tGameMgr;
 				Destroy(go);
 			}
 

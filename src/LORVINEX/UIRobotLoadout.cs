@@ -113,15 +113,27 @@ namespace LORVINEX
 				return;
 			}
 			
-			// Equips the selected attack into every container whose color matches it.
+			// Equips the selected attack into one container of its color: the first empty one, else
+			// the first one. An attack already equipped stays where it is.
+			AttackDragDropContainer target = null;
 			foreach (AttackDragDropContainer container in containers) 
 			{
 				if(container.color != activeAttack.color)
 				{
 					continue;
 				}
-				
-				container.SetAttack(activeAttack);
+				if(container.info == activeAttack)
+				{
+					return;
+				}
+				if(target == null || (target.info != null && container.info == null))
+				{
+					target = container;
+				}
+			}
+			if(target != null)
+			{
+				target.SetAttack(activeAttack);
 			}
 		}
 

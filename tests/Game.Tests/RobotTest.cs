@@ -110,22 +110,33 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AFightLostCountsTheLossAndGivesNoCard()
+		public void AFightLostAfterARetryCountsTheLossOnceAndGivesNoCard()
 		{
 			OpenLoadout();
-			commands.Click("UI Root/UIRobotLoadout/Equip");
-			commands.Click("UI Root/UIRobotLoadout/Cards/Rocket");
-			commands.Click("UI Root/UIRobotLoadout/Equip");
-			Seconds(0.1f);
-			Assert.True(commands.Click("UI Root/UIRobotLoadout/Play"));
+			EquipAndPlay();
+			// Retried from the pause, the fight starts again from its title card and loadout.
+			Seconds(1);
+			Assert.True(commands.Click("UI Root/UIHUDRobot/Pause"));
+			Assert.True(commands.Click("UI Root/UIPause/Retry"));
+			Seconds(3);
+			Assert.True(commands.Click("UI Root/UIRobotTitleCard/Continue"));
+			Seconds(1);
+			EquipAndPlay();
 
 			Assert.Equal("Comics003", FightUntilSummary(false));
 			Assert.True(Commands.FindPath("UI Root/UIRobotSummary/LoseGroup") != null);
 			Assert.Null(Commands.FindPath("UI Root/UIRobotSummary/RewardCard"));
 			Assert.Equal(0, Udm().GetInt("RobotPlayerWin", -1));
 			Assert.Equal(1, Udm().GetInt("RobotPlayerLosingStreak", 0));
+			Assert.Equal(1, Udm().GetInt("RobotPlayerLoss", 0));
 			Assert.Equal(0, Udm().GetInt("RobotFinishedLevel", -1));
 			Assert.False(Attack("Laser").IsOwnedByPlayer());
+
+			// Leaving waits a moment for the fighters' animations.
+			Assert.True(commands.Click("UI Root/UIRobotSummary/Continue"));
+			Assert.Equal("robot", StateName());
+			Seconds(1);
+			Assert.Equal("mainmenu", StateName());
 		}
 
 		/// <summary>
@@ -138,11 +149,7 @@ namespace Game.Tests
 			OpenLoadout();
 			Udm().SetInt("PlayerLevel", 1);
 			Udm().AddCoins(300);
-			commands.Click("UI Root/UIRobotLoadout/Equip");
-			commands.Click("UI Root/UIRobotLoadout/Cards/Rocket");
-			commands.Click("UI Root/UIRobotLoadout/Equip");
-			Seconds(0.1f);
-			Assert.True(commands.Click("UI Root/UIRobotLoadout/Play"));
+			EquipAndPlay();
 			FightUntilSummary(true);
 			Assert.True(commands.Click("UI Root/UIRobotSummary/Continue"));
 			Seconds(1);
@@ -226,6 +233,16 @@ namespace Game.Tests
 			Assert.True(commands.Click("UI Root/UIMainMenu/StartGroup/Start"));
 			Seconds(1);
 			Assert.Equal("mainmenu", StateName());
+		}
+
+		// The tutorial's two cards in their slots, then Play.
+		private void EquipAndPlay()
+		{
+			commands.Click("UI Root/UIRobotLoadout/Equip");
+			commands.Click("UI Root/UIRobotLoadout/Cards/Rocket");
+			commands.Click("UI Root/UIRobotLoadout/Equip");
+			Seconds(0.1f);
+			Assert.True(commands.Click("UI Root/UIRobotLoadout/Play"));
 		}
 
 		// Fight 1 picked on the world map, up to its loadout.
