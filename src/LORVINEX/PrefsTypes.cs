@@ -80,7 +80,7 @@ namespace LORVINEX
         public const string ActualDaysSinceLevelUp = "ActualDaysSinceLevelUp";
 
         public const string FirstPurchaseItem = "FirstPurchaseItem";
-        public const string FirstPurchaseTime = "FirstPurchaseItem";
+        public const string FirstPurchaseTime = "FirstPurchaseTime";
         public const string LastCancelledItem = "LastCancelledItem";
 
         public const string CurrentRatingState = "CurrentRatingState";

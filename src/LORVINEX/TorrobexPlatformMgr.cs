@@ -227,6 +227,12 @@ namespace LORVINEX
 				connectionErrorState = ConnectionErrorState.NoConnectionFound;
 				GameMgr.Instance.GetUIMgr().ShowUI("UIHeartbeatFailed");
 			}
+
+			// A failed request or a reply without a token ends the retrieval as invalid.
+			if(GameMgr.GetUDM().GetInt("AccessTokenState", 0) == (int)AccessTokenState.AcessTokenBeingRetrieved)
+			{
+				GameMgr.GetUDM().SetInt("AccessTokenState", (int)AccessTokenState.AccessTokenInvalid);
+			}
 			
 			hasPendingAccessTokenRequest = false;
 		}
@@ -735,8 +741,8 @@ namespace LORVINEX
 
 			countryCode = null;
 
-			Dictionary<string, object> dict = ALTMiniJSON.Json.Deserialize(apiRequest.response.Text) as Dictionary<string, object>;
-			if (dict.ContainsKey("country"))
+			Dictionary<string, object> dict = (apiRequest.response != null) ? ALTMiniJSON.Json.Deserialize(apiRequest.response.Text) as Dictionary<string, object> : null;
+			if (dict != null && dict.ContainsKey("country"))
 			{
 				countryCode = dict["country"].ToString();
 			}
@@ -766,8 +772,9 @@ namespace LORVINEX
 				yield return null;
 			}
 
-			string responseTelco = apiRequest.response.Text;
-			responseTelco = responseTelco.Trim();
+			// A failed check (no body) falls to the default gate.
+			string responseTelco = (apiRequest.response != null) ? apiRequest.response.Text : null;
+			responseTelco = (responseTelco != null) ? responseTelco.Trim() : string.Empty;
 			Debug.Log("Telco: " + responseTelco);
 
 			GameMgr.Instance.GetUIMgr().HideUI("UIGateConnectingToServer");

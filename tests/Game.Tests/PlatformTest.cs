@@ -116,12 +116,32 @@ namespace Game.Tests
 			Assert.True(IsShown(Gate + "/CodeError"));
 			Assert.False(IsShown(Gate + "_Globe"));
 
+			// With the telco check down, the right code leaves the default gate up.
+			string telco = Platform().telcoChkApiUrl;
+			Platform().telcoChkApiUrl = "http://127.0.0.1:1/telcocheck";
 			Type(Gate + "/Code", server.GetVerifyCode(Globe));
+			Tap(Gate + "/Verify");
+			WaitCalls();
+			Assert.False(IsShown("UIGateConnectingToServer"));
+			Assert.True(IsShown(Gate));
+			Assert.False(IsShown(Gate + "_Globe"));
+
+			Platform().telcoChkApiUrl = telco;
 			Tap(Gate + "/Verify");
 			WaitCalls();
 			Assert.False(IsShown(Gate + "/CodeError"));
 			Assert.False(IsShown("UIGateConnectingToServer"));
 			Assert.True(IsShown(Gate + "_Globe"));
+		}
+
+		[Fact]
+		public void AFailedTokenRequestEndsWithTheTokenInvalid()
+		{
+			server.Stop();
+			Seconds(10);
+			WaitCalls();
+			Assert.True(IsShown("UIHeartbeatFailed"));
+			Assert.Equal((int)TorrobexPlatformMgr.AccessTokenState.AccessTokenInvalid, GameMgr.GetUDM().GetInt("AccessTokenState", 0));
 		}
 
 		[Fact]
