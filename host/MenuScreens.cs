@@ -28,13 +28,13 @@ namespace LORVINEX.Host
 			Make.Button(quit.gameObject, "Yes", quit, "OnYesBtn");
 			Make.Button(quit.gameObject, "No", quit, "OnCancel");
 
-			// Show wires yes and no; ok keeps what the editor gave it.
+			// Show wires yes, no and ok.
 			UIDialog dialog = Make.Panel<UIDialog>(uiRoot, "UIDialog");
 			dialog.title = Make.Label(dialog.gameObject, "Title", "");
 			dialog.body = Make.Label(dialog.gameObject, "Body", "");
 			dialog.yesBtn = Make.Button(dialog.gameObject, "Yes", null, null);
 			dialog.noBtn = Make.Button(dialog.gameObject, "No", null, null);
-			dialog.okBtn = Make.Button(dialog.gameObject, "OK", dialog, "OnCancel");
+			dialog.okBtn = Make.Button(dialog.gameObject, "OK", null, null);
 
 			UITooltip tooltip = Make.Panel<UITooltip>(uiRoot, "UITooltip");
 			tooltip.label = Make.Label(tooltip.gameObject, "Label", "");

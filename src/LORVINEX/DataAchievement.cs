@@ -131,6 +131,7 @@ namespace LORVINEX
 		
 		void OnEnable()
 		{
+			AddListeners();
 		}
 
 		void OnDisable()
@@ -187,6 +188,9 @@ namespace LORVINEX
 		    
 		    if (nm == null)
 		        return;
+
+		    // OnEnable, Start and a prefs reset's rerun of Start all add; each listener is held once.
+		    RemoveListeners();
 
 		    foreach (var condition in conditions)
 		    {
@@ -513,11 +517,13 @@ namespace LORVINEX
 			// Start behaviour - in case we don't have a start behaviour
 			if (state == AchievementState.None)
 			{
-				// Here any Start-type entry counts, even a Null or count-0 one. Only goals with no
-				// Start entry start on their first tracked event.
+				// As in StartIfNoStartConditions, a Null or count-0 Start entry does not count. Only
+				// goals with no other Start entry start on their first tracked event.
 				bool hasStart = false;
 				foreach (var condition in conditions)
 				{
+					if (condition.notify == NotifyType.Null || condition.count == 0)
+						continue;
 					if (condition.type == AchievementCondType.Start)
 					{
 						hasStart = true;

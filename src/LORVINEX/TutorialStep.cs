@@ -121,6 +121,8 @@ namespace LORVINEX
 			if (running)
 				return;
 			running = true;
+			// A step entered again (the tutorial started once more) waits anew.
+			isDone = false;
 			
 			if (info.waitForSeconds > 0)
 			{
@@ -177,6 +179,11 @@ namespace LORVINEX
 			
 			// Clean up any relevant UI
 			ExitHideUI();
+
+			if (GetNotifyMgr() != null && info.waitForNotify != NotifyType.Null)
+			{
+				GetNotifyMgr().RemoveListener(info.waitForNotify, new NotifyMgr.NotifyDelegate(OnNotify));
+			}
 
 			if (GetAudioMgr() != null)
 				GetAudioMgr().PlaySFX(info.sfxEnd);

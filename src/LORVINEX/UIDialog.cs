@@ -45,6 +45,10 @@ namespace LORVINEX
 				noBtn.onClick.Clear();
 				noBtn.onClick.Add( new EventDelegate(OnCancel) );
 			}
+			if (okBtn != null) {
+				okBtn.onClick.Clear();
+				okBtn.onClick.Add( new EventDelegate(OnCancel) );
+			}
 
 			bool forChoice = false;
 			if (param != null) {
@@ -59,7 +63,6 @@ namespace LORVINEX
 				if (SetDelegate(param, "nodelegatelist", noBtn)) {
 					forChoice = true;
 				}
-				// The ok button is not cleared, so its delegates build up across shows.
 				SetDelegate(param, "okdelegatelist", okBtn);
 				if (param.ContainsKey("dialogbody") && body != null) {
 					body.text = (string)param["dialogbody"];

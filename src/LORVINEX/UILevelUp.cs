@@ -140,7 +140,7 @@ namespace LORVINEX
                     }
                 }
             }
-            if (GameMgr.Instance.GetGameStateMgr().GetCurrentStateName().Equals("robot"))
+            if (GameMgr.Instance != null && GameMgr.Instance.GetGameStateMgr().GetCurrentStateName().Equals("robot"))
             {
                 if (PlayerPrefs.GetString("LanteviaSubscribedState") == "subscribed" || TorrobexPlatformMgr.Instance.hasValidPromo())
                 {

@@ -221,6 +221,9 @@ public class UIMgr
 
         foreach (GameObject go in visibleSet)
         {
+            if (go == null)
+                continue;
+
             UIPanel panel = go.GetComponent<UIPanel>();
 
             if (panel == null)

@@ -98,12 +98,17 @@ namespace Game.Tests
 			Seconds(3);
 			Assert.False(IsShown("UITutorial"));
 
-			// Paused, the tutorial fight cannot be left for the map; retry starts it again.
+			// Paused, the tutorial fight cannot be left for the map; retry starts it again, its
+			// tutorial too.
 			Click("UIHUDRobot/Pause");
 			Assert.False(Button("UIPause/WorldMapButton").isEnabled);
 			Click("UIPause/Retry");
 			Assert.Equal(1f, Time.timeScale);
 			Assert.True(IsShown("UIRobotTitleCard"));
+			Seconds(3);
+			Click("UIRobotTitleCard/Continue");
+			Assert.True(IsShown("UITutorial"));
+			Assert.Equal("Tutorial/Robot_Attack", Text("UITutorial/Box/Label1"));
 		}
 
 		[Fact]
@@ -341,6 +346,18 @@ namespace Game.Tests
 			ClickCheat("Level Up");
 			Assert.True(IsShown("UILevelUp"));
 			Assert.Equal("Level 1", Text("UIWorldMap/Level"));
+		}
+
+		[Fact]
+		public void CheatPanelResetSaveDataLeavesEachGoalCountingOnce()
+		{
+			ToWorldMap();
+			Click("UIWorldMap/Cheat");
+			ClickCheat("Reset Save Data");
+			ClickCheat("Play Run Ep 0");
+			Seconds(3);
+			Assert.Equal("run", StateName());
+			Assert.Equal(1, GameMgr.GetUDM().GetInt("_Goal00Runs.Track.RunPlayCountUpdate"));
 		}
 
 		[Fact]
