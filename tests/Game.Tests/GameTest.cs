@@ -110,6 +110,18 @@ namespace Game.Tests
 		}
 
 		/// <summary>
+		/// On the fight's loadout: the tutorial's two cards in their slots, then Play.
+		/// </summary>
+		protected void EquipAndPlay()
+		{
+			commands.Click("UI Root/UIRobotLoadout/Equip");
+			commands.Click("UI Root/UIRobotLoadout/Cards/Rocket");
+			commands.Click("UI Root/UIRobotLoadout/Equip");
+			Seconds(0.1f);
+			Assert.True(commands.Click("UI Root/UIRobotLoadout/Play"));
+		}
+
+		/// <summary>
 		/// Taps every attack button (or none) until the fight's summary shows, and through the
 		/// comic shown on the way; returns that comic's name, or null.
 		/// </summary>

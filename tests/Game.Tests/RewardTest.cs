@@ -181,11 +181,7 @@ namespace Game.Tests
 			Seconds(3);
 			Assert.True(commands.Click("UI Root/UIRobotTitleCard/Continue"));
 			Seconds(1);
-			commands.Click("UI Root/UIRobotLoadout/Equip");
-			commands.Click("UI Root/UIRobotLoadout/Cards/Rocket");
-			commands.Click("UI Root/UIRobotLoadout/Equip");
-			Seconds(0.1f);
-			Assert.True(commands.Click("UI Root/UIRobotLoadout/Play"));
+			EquipAndPlay();
 			Assert.Equal("Comics002", FightUntilSummary(true));
 			Assert.True(commands.Click("UI Root/UIRobotSummary/Continue"));
 			Seconds(1);

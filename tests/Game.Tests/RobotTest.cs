@@ -235,16 +235,6 @@ namespace Game.Tests
 			Assert.Equal("mainmenu", StateName());
 		}
 
-		// The tutorial's two cards in their slots, then Play.
-		private void EquipAndPlay()
-		{
-			commands.Click("UI Root/UIRobotLoadout/Equip");
-			commands.Click("UI Root/UIRobotLoadout/Cards/Rocket");
-			commands.Click("UI Root/UIRobotLoadout/Equip");
-			Seconds(0.1f);
-			Assert.True(commands.Click("UI Root/UIRobotLoadout/Play"));
-		}
-
 		// Fight 1 picked on the world map, up to its loadout.
 		private void OpenLoadout()
 		{
