@@ -1,4 +1,4 @@
-// The scene parts of the run mode: the Run_release scene, the run's prefabs and data, and its screens (run-mode issue).
+// The scene parts of the run mode: the Run_release scene, the run's prefabs and data, and its screens.
 using UnityEngine;
 
 namespace LORVINEX.Host
