@@ -168,8 +168,7 @@ namespace LORVINEX
 				}
 			}
 				
-			float randomSpace = xSpace.GetRandom();
-			return randomSpace;
+			return xSpace.GetRandom();
 		}
 
 		private GameObject FindInFreeList(GameObject src)
@@ -216,8 +215,7 @@ namespace LORVINEX
 
 			foundGo.transform.parent = transform;
 			// Assume that the original sprite has the same scale as parent
-			Vector3 v = spr.transform.localScale * scale;
-			foundGo.transform.localScale = v;
+			foundGo.transform.localScale = spr.transform.localScale * scale;
 			Bounds b = Util.GetBounds2D(foundGo);
 			float halfWidth = b.size.x * 0.5f;
 
@@ -251,11 +249,9 @@ namespace LORVINEX
 					totalFreq += sr.frequency;
 				}
 
-				int min = 0;
-				int max = totalFreq;
 				// Example: weights 2, 1 and 1 give rolls 0 to 3. Rolls 0 and 1 pick the first
 				// sprite, 2 the second and 3 the third.
-				int randIndex = UnityEngine.Random.Range(min, max);
+				int randIndex = UnityEngine.Random.Range(0, totalFreq);
 
 				totalFreq = 0;
 				foreach (RandomSprite sr in sprites)
