@@ -1198,8 +1198,7 @@ namespace LORVINEX
             // Builds the scene name from the prefix and the index padded to two digits, so index 3
             // looks up "_DataCity03" and index 12 looks up "_DataCity12". Returns null when no
             // active object has that name.
-            string o = string.Format("{0}{1,0:D2}", DATA_CITY_NAME, index);
-            return GameObject.Find(o);
+            return GameObject.Find(string.Format("{0}{1,0:D2}", DATA_CITY_NAME, index));
         }
 
         public virtual string GetBaseObjectName()
