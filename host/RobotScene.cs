@@ -1,4 +1,4 @@
-// The scene parts of the fight mode: the Robot_release scene, its data and its screens (fight-mode issue).
+// The scene parts of the fight mode: the Robot_release scene, its data and its screens.
 using System.Runtime.CompilerServices;
 using UnityEngine;
 
