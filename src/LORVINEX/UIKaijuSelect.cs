@@ -180,7 +180,7 @@ namespace LORVINEX
 			//Adjust the lock sprites for unlocking
 			for(int i = 0; i < keyHave; i++)
 			{
-				GameObject newKey = (GameObject)keys[i];
+				GameObject newKey = keys[i];
 				if(newKey == null) continue;
 				
 				UIOnOff uiOnOff = newKey.GetComponent<UIOnOff>();
