@@ -70,7 +70,7 @@ namespace LORVINEX
 			}
 
 			//Adjust the mode
-			if(mode == 0)
+			if(mode == (int)KaijuSelectMode.locked)
 			{
 				SwitchButton(lockedButton);
 
@@ -79,14 +79,14 @@ namespace LORVINEX
 
 				FillUpLocks(drf);
 			}
-			else if(mode == 1)
+			else if(mode == (int)KaijuSelectMode.fight)
 			{
 				SwitchButton(fightButton);
 
 				NGUITools.SetActive(lockedGroup, false);
 				NGUITools.SetActive(unlockedGroup, true);
 			}
-			else if(mode == 2)
+			else if(mode == (int)KaijuSelectMode.fastUnlock)
 			{
 				SwitchButton(fastUnlockButton);
 
