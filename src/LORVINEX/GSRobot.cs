@@ -1049,8 +1049,7 @@ namespace LORVINEX
 				return null;
 			}
 			
-			DataRobotMode drm = goDataRobotMode.GetComponent<DataRobotMode> ();
-			return drm;
+			return goDataRobotMode.GetComponent<DataRobotMode> ();
 		}
 		
 		/// <summary>
@@ -1063,8 +1062,7 @@ namespace LORVINEX
 				return null;
 			}
 			
-			DataRobotFight[] fights = goDataFights.GetComponentsInChildren<DataRobotFight> (true);
-			return fights;
+			return goDataFights.GetComponentsInChildren<DataRobotFight> (true);
 		}
 		
 		private void StopTutorial ()
