@@ -70,7 +70,7 @@ namespace LORVINEX
 			}
 
 			//Adjust the mode
-			if(mode == 0)
+			if(mode == (int)KaijuSelectMode.locked)
 			{
 				SwitchButton(lockedButton);
 
@@ -79,14 +79,14 @@ namespace LORVINEX
 
 				FillUpLocks(drf);
 			}
-			else if(mode == 1)
+			else if(mode == (int)KaijuSelectMode.fight)
 			{
 				SwitchButton(fightButton);
 
 				NGUITools.SetActive(lockedGroup, false);
 				NGUITools.SetActive(unlockedGroup, true);
 			}
-			else if(mode == 2)
+			else if(mode == (int)KaijuSelectMode.fastUnlock)
 			{
 				SwitchButton(fastUnlockButton);
 
@@ -180,7 +180,7 @@ namespace LORVINEX
 			//Adjust the lock sprites for unlocking
 			for(int i = 0; i < keyHave; i++)
 			{
-				GameObject newKey = (GameObject)keys[i];
+				GameObject newKey = keys[i];
 				if(newKey == null) continue;
 				
 				UIOnOff uiOnOff = newKey.GetComponent<UIOnOff>();
