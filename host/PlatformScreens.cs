@@ -1,4 +1,4 @@
-// The platform server's screens and settings (platform issue).
+// The platform server's screens and settings.
 using UnityEngine;
 
 namespace LORVINEX.Host
