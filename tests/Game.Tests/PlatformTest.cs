@@ -230,7 +230,7 @@ namespace Game.Tests
 		{
 			// A token saved by an earlier session: the code call itself fails.
 			GameMgr.GetUDM().SetString("AccessToken", "T0");
-			GameMgr.GetUDM().SetInt("AccessTokenState", 1);
+			GameMgr.GetUDM().SetInt("AccessTokenState", (int)TorrobexPlatformMgr.AccessTokenState.AccessTokenValid);
 			server.Stop();
 			Seconds(10);
 			WaitCalls();
