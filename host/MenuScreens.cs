@@ -1,4 +1,4 @@
-// Pause, settings, dialogs, tutorials and the cheat panel (pause-and-settings issue).
+// Pause, settings, dialogs, tutorials and the cheat panel.
 using UnityEngine;
 
 namespace LORVINEX.Host

@@ -1,4 +1,4 @@
-// The reward and store screens (rewards issue): coin and character stores, mystery box, level-up,
+// The reward and store screens: coin and character stores, mystery box, level-up,
 // daily reward and rating prompts; and the goals of the first player levels.
 using System.Reflection;
 using UnityEngine;

@@ -1,5 +1,5 @@
 // The tutorials of the first run and the first fight: their holders (each registers itself with the
-// TutorialMgr) and steps, and the run scene's triggers (pause-and-settings issue).
+// TutorialMgr) and steps, and the run scene's triggers.
 using UnityEngine;
 
 namespace LORVINEX.Host
