@@ -36,7 +36,7 @@ namespace LORVINEX
                 {
                     foreach (Transform child in potContainer.transform )
                     {
-                        next = child.GetComponent<TutorialStep>() as TutorialStep;
+                        next = child.GetComponent<TutorialStep>();
                         
                         if ( next != null ) 
                             break;
@@ -47,7 +47,7 @@ namespace LORVINEX
                 
                 if ( potTutorial != null )
                 {                
-                    next = potTutorial.GetComponent<TutorialStep>() as TutorialStep;
+                    next = potTutorial.GetComponent<TutorialStep>();
                     
                     if ( next != null )
                         break;

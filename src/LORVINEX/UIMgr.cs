@@ -55,7 +55,7 @@ public class UIMgr
             notifyMgr.AddListener(NotifyType.UIHideFinished, OnUIHideFinished);
         }
 
-        goUIRoot = GameObject.Find("UI Root") as GameObject ;
+        goUIRoot = GameObject.Find("UI Root") ;
 
         visibleSet.Clear();
 
