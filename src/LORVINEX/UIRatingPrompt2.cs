@@ -13,11 +13,9 @@ namespace LORVINEX
 			{
 				bundleID = settings.GetBundleIdentifier();
 			}
-			string market1 = "market://details?id=";
-			string bundle = bundleID;
-			string market2 = market1 + bundle;
-			Util.Log(market2);
-			Application.OpenURL(market2);
+			string url = "market://details?id=" + bundleID;
+			Util.Log(url);
+			Application.OpenURL(url);
 			UserDataMgr.RateRated();
 			GA.Analytics.EventDataBegin();
 			GA.Analytics.EventSetName("complete.feedback.rate");
