@@ -462,24 +462,19 @@ namespace LORVINEX
 
 		string GetPrefsNameState()
 		{
-			string fullName = GetPrefsName() + ".State";
-
-			return fullName;
+			return GetPrefsName() + ".State";
 		}
 
 		string GetPrefsNameCondition(AchievementCondition ac)
 		{
 			// The format is "<name>.<type>.<notify>". Two conditions with the same type and notify
 			// share one counter.
-			string fullName = GetPrefsName() + "." + ac.type.ToString () + "." + ac.notify.ToString ();
-
-			return fullName;
+			return GetPrefsName() + "." + ac.type.ToString () + "." + ac.notify.ToString ();
 		}
 
 		public string GetDebugString()
 		{
-			string d = description + " " + debugTrackValue + "/" + debugTargetValue;
-			return d;
+			return description + " " + debugTrackValue + "/" + debugTargetValue;
 		}
 
 		public string GetLocDesc()

@@ -294,9 +294,7 @@ public class UIMgr
     /// </summary>
     private string GetUINameLayout(string name)
     {
-        string uiNameLayout = name ; 
-
-        return uiNameLayout;
+        return name;
     }
 
     // (un)hide the visibility of UIPanel excluding Popup/loading/transition
