@@ -28,7 +28,6 @@ namespace LORVINEX
 		/// </summary>
 		public bool IsLevelComplete(int level = -1)
 		{
-			bool f = true;
 			if (level == -1)
 			{
 				level = GameMgr.GetUDM().GetInt("PlayerLevel", 0);
@@ -58,7 +57,7 @@ namespace LORVINEX
 
 			// A level with no registered goals counts as not complete, so this is true only when
 			// at least one goal exists and all are done.
-			if (foundOneForlevel == f)
+			if (foundOneForlevel)
 				return true;
 
 			return false;
