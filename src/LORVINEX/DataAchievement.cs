@@ -578,17 +578,17 @@ namespace LORVINEX
 			if (GetUserDataMgr() == null)
 				return;
 
-			string prefsTimeStarted = GetPrefsName() + "_Runs";
-			string prefsRunCountWhenStarted = GetPrefsName() + "_Time";
+			string prefsRuns = GetPrefsName() + "_Runs";
+			string prefsTime = GetPrefsName() + "_Time";
 
             // Track the elapse time
 			int runCountElapsed = GetUserDataMgr().GetRunCount() - runCountWhenStarted;
             float timeElapsed = GetTimeSinceLevelUp() - timeStarted;
             
-            // The _Runs key gets the runs elapsed and the _Time key gets the seconds, whatever the
-            // local names say. For example, 12 runs now minus 9 at start stores 3.
-            GameMgr.GetUDM().SetInt(prefsTimeStarted, runCountElapsed);
-			GameMgr.GetUDM().SetFloat(prefsRunCountWhenStarted, timeElapsed);
+            // The _Runs key gets the runs elapsed and the _Time key gets the seconds. For example,
+            // 12 runs now minus 9 at start stores 3.
+            GameMgr.GetUDM().SetInt(prefsRuns, runCountElapsed);
+			GameMgr.GetUDM().SetFloat(prefsTime, timeElapsed);
 		}
 	}
 }
