@@ -41,7 +41,7 @@ namespace UnityEngine
 			{
 				root.OnHierarchyActive(true);
 			}
-			return go != null ? (Object)root : (Object)map[comp];
+			return go != null ? root : (Object)map[comp];
 		}
 
 		// New objects and fresh components (field initializers run), no life-cycle calls yet.
