@@ -6,7 +6,7 @@ namespace LORVINEX
 {
 	public class Projectile : ALTBehaviour
 	{
-		private const float DIST_FROM_CAM = 10.0f;
+		private const float OFFSCREEN_CHECK_INTERVAL = 10.0f;
 		
 		public Vector2 direction = new Vector2(1, 0);
 		public float speed = 1;
@@ -89,9 +89,7 @@ namespace LORVINEX
 			while(gameObject.activeSelf)
 			{
 				ComputeCameraHalfWidth();
-				// The width is refreshed every DIST_FROM_CAM seconds; the constant is used here as
-				// a time.
-				yield return new WaitForSeconds(DIST_FROM_CAM);
+				yield return new WaitForSeconds(OFFSCREEN_CHECK_INTERVAL);
 			}
 			
 			yield return null;
