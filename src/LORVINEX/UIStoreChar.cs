@@ -94,8 +94,8 @@ public class UIStoreChar : UIBase
 				continue;
 			}
 			// A null or unknown active panel hides every tab.
-			bool a = (p == active);
-			NGUITools.SetActive(p.gameObject, a);
+			bool show = (p == active);
+			NGUITools.SetActive(p.gameObject, show);
 		}
 	}
 
